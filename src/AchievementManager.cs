@@ -110,7 +110,7 @@ public class AchievementManager : MonoBehaviour
 		{
 			_initialAuthenticate = true;
 			
-			GameManager.Instance.AttemptChangeState(PlayerPrefs.HasKey("Tutorial") ? GameManager.GameState.MainMenu : GameManager.GameState.Tutorial);
+			GameManager.Instance.AttemptChangeState(PlayerPrefs.HasKey("Tutorial") ? GameManager.GameState.MENU : GameManager.GameState.MENU_TUTORIAL);
 		}
 	}
 	

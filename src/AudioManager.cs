@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Robomodo.Util;
+using Welderix.Util;
 
 /// <summary>
 /// Singleton that routes every game sound to one of fourteen channel sources, so sounds in the same

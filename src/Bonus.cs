@@ -69,11 +69,11 @@ public class Bonus : MonoBehaviour
 	// State Members
 	public SmoothMoves.BoneAnimation animBase;
 	public States _state;
-	private Robomodo.Util.FiniteStateMachine<Bonus, States> _FSM;
+	private Welderix.Util.FiniteStateMachine<Bonus, States> _FSM;
 	#endregion
 	
 	#region Robomodo.Util.FSMState Bonus Members
-	private class IdleState : Robomodo.Util.FSMState<Bonus, States>
+	private class IdleState : Welderix.Util.FSMState<Bonus, States>
 	{
 		public override void Enter ()
 		{
@@ -89,7 +89,7 @@ public class Bonus : MonoBehaviour
 		}
 	}
 	
-	private class SpawnedState : Robomodo.Util.FSMState<Bonus, States>
+	private class SpawnedState : Welderix.Util.FSMState<Bonus, States>
 	{
 		bool halfway;
 		
@@ -139,7 +139,7 @@ public class Bonus : MonoBehaviour
 		}
 	}
 	
-	private class DecayState : Robomodo.Util.FSMState<Bonus, States>
+	private class DecayState : Welderix.Util.FSMState<Bonus, States>
 	{
 		float decayTimer;
 		public override void Enter ()
@@ -165,7 +165,7 @@ public class Bonus : MonoBehaviour
 		}
 	}
 	
-	private class DeathState : Robomodo.Util.FSMState<Bonus, States>
+	private class DeathState : Welderix.Util.FSMState<Bonus, States>
 	{
 		float deathTimer;
 		public override void Enter ()
@@ -186,7 +186,7 @@ public class Bonus : MonoBehaviour
 		}
 	}
 	
-	private class InactiveState : Robomodo.Util.FSMState<Bonus, States>
+	private class InactiveState : Welderix.Util.FSMState<Bonus, States>
 	{
 		public override void Enter ()
 		{
@@ -215,7 +215,7 @@ public class Bonus : MonoBehaviour
 		
 		_transform = transform;
 		_idealHeight = 0.4f;
-		_FSM = new Robomodo.Util.FiniteStateMachine<Bonus, States>(this);
+		_FSM = new Welderix.Util.FiniteStateMachine<Bonus, States>(this);
 		_FSM.AddState(States.Idle, new IdleState());
 		_FSM.AddState(States.Spawned, new SpawnedState());
 		_FSM.AddState(States.Decay, new DecayState());

@@ -26,7 +26,8 @@ public class GameManager : MonoBehaviour
         REVIVE,
         RESULTS,
         TUTORIAL,
-        DEATH_STORE
+        DEATH_STORE,
+        STATS
     }
 
     private GameState nextState;

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using Robomodo.Util;
+using Welderix.Util;
 
 public class RoomManager : MonoBehaviour
 {

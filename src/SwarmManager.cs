@@ -40,7 +40,9 @@ public class SwarmManager : MonoBehaviour
 		SWARM,
 		SPEED,
 		MAGNET,
-		FREEZE
+		FREEZE,
+		GAME,
+		TRANSITION
 	}
 
 	public enum WaypointState

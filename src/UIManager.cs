@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using Robomodo.Util;
+using Welderix.Util;
 
 /// <summary>
 /// Screen controller for the game UI. Reacts to game state changes by enabling and disabling

@@ -1,0 +1,278 @@
+// The start program's command reader: one line in, its output text out (the echo first). Input is
+// applied for exactly one frame, then that frame runs; only `wait` runs more frames.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+
+public class Commands
+{
+	static readonly string[] DoorNames = { "up", "left", "down", "right" };
+
+	public string Execute(string line)
+	{
+		StringBuilder output = new StringBuilder("> " + line);
+		string[] words = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+		try
+		{
+			string result = words.Length == 0 ? null : Run(words);
+			if (!string.IsNullOrEmpty(result))
+			{
+				output.Append('\n').Append(result);
+			}
+		}
+		catch (Exception e)
+		{
+			if (e is TargetInvocationException && e.InnerException != null)
+			{
+				e = e.InnerException;
+			}
+			output.Append("\nerror: ").Append(e.GetType().Name).Append(": ").Append(e.Message);
+		}
+		return output.ToString();
+	}
+
+	string Run(string[] w)
+	{
+		switch (w[0])
+		{
+			case "wait":
+				if (w.Length < 2)
+				{
+					return "refused: wait <seconds>";
+				}
+				Wait(Number(w[1]));
+				return null;
+			case "tap":
+				if (w.Length < 3)
+				{
+					return "refused: tap <x> <z>";
+				}
+				return Tap(new Vector3(Number(w[1]), 0, Number(w[2])));
+			case "door":
+				int dir = w.Length < 2 ? -1 : Array.IndexOf(DoorNames, w[1]);
+				if (dir < 0)
+				{
+					return "refused: door up|left|down|right";
+				}
+				if (RoomManager.Instance == null)
+				{
+					return "refused: no RoomManager";
+				}
+				return Tap(RoomManager.Instance.doors[dir].transform.position);
+			case "key":
+				if (w.Length < 2 || (w[1] != "escape" && w[1] != "a"))
+				{
+					return "refused: key escape|a";
+				}
+				Engine.PressKey(w[1] == "escape" ? KeyCode.Escape : KeyCode.A);
+				Engine.Step();
+				return null;
+			case "press":
+				int dot = w.Length < 2 ? -1 : w[1].LastIndexOf('.');
+				if (dot <= 0)
+				{
+					return "refused: press <Target>.<Method>";
+				}
+				return Press(w[1].Substring(0, dot), w[1].Substring(dot + 1));
+			case "look":
+				return Look();
+			case "quit":
+				return null;
+			default:
+				return "refused: unknown command " + w[0];
+		}
+	}
+
+	static float Number(string s)
+	{
+		return float.Parse(s, CultureInfo.InvariantCulture);
+	}
+
+	/// <summary>Steps frames of 1/30 s for that long, stopping early once the game asks to quit.</summary>
+	static void Wait(float seconds)
+	{
+		int frames = (int)Math.Ceiling(seconds * 30f - 0.001f);
+		for (int i = 0; i < frames && !Engine.QuitRequested; i++)
+		{
+			Engine.Step();
+		}
+	}
+
+	/// <summary>A click at the screen point of a world point; the game's own raycast decides what it hits.</summary>
+	static string Tap(Vector3 world)
+	{
+		Camera camera = Camera.main;
+		if (camera == null)
+		{
+			return "refused: no main camera";
+		}
+		Engine.Click(camera.WorldToScreenPoint(world));
+		Engine.Step();
+		return null;
+	}
+
+	/// <summary>
+	/// An NGUI button press: the public method on the active object named target, or else on the
+	/// first active behaviour whose type is named target; refused while the button is hidden or
+	/// its collider is off.
+	/// </summary>
+	static string Press(string target, string method)
+	{
+		MonoBehaviour behaviour = null;
+		MethodInfo call = null;
+		GameObject named = GameObject.Find(target);
+		if (named != null)
+		{
+			foreach (MonoBehaviour b in named.GetComponents<MonoBehaviour>())
+			{
+				call = Method(b, method);
+				if (call != null)
+				{
+					behaviour = b;
+					break;
+				}
+			}
+		}
+		if (behaviour == null)
+		{
+			foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(typeof(MonoBehaviour)))
+			{
+				MonoBehaviour b = (MonoBehaviour)o;
+				if (b.GetType().Name == target)
+				{
+					behaviour = b;
+					call = Method(b, method);
+					break;
+				}
+			}
+		}
+		if (behaviour == null)
+		{
+			return "refused: no active " + target;
+		}
+		if (call == null)
+		{
+			return "refused: " + behaviour.GetType().Name + " has no public method " + method;
+		}
+		string refusal = ButtonRefusal(target + "." + method) ?? ButtonRefusal(behaviour.GetType().Name + "." + method);
+		if (refusal != null)
+		{
+			return refusal;
+		}
+		call.Invoke(behaviour, null);
+		Engine.Step();
+		return null;
+	}
+
+	static MethodInfo Method(MonoBehaviour b, string name)
+	{
+		return b.GetType().GetMethod(name, BindingFlags.Public | BindingFlags.Instance, null, Type.EmptyTypes, null);
+	}
+
+	static string ButtonRefusal(string key)
+	{
+		GameObject button;
+		if (UiScene.Buttons == null || !UiScene.Buttons.TryGetValue(key, out button))
+		{
+			return null;
+		}
+		if (button == null || !button.activeInHierarchy)
+		{
+			return "refused: button " + key + " is not shown";
+		}
+		Collider collider = button.GetComponent<Collider>();
+		if (collider != null && !collider.enabled)
+		{
+			return "refused: button " + key + " is disabled";
+		}
+		return null;
+	}
+
+	/// <summary>What the screen shows, one item a line (design.md's `look` format).</summary>
+	static string Look()
+	{
+		List<string> lines = new List<string>();
+		lines.Add("state " + GameManager.State);
+		lines.Add("score " + ScoreManager.Score);
+		lines.Add("multiplier " + ScoreManager.Multiplier);
+		GameManager game = GameManager.Instance;
+		lines.Add("hammers " + (game != null && game.SaveData != null ? game.SaveData.Retries : 0));
+
+		SwarmManager swarm = SwarmManager.Instance;
+		Vector3 at = Vector3.zero;
+		SwarmBase[] bodies = UnityEngine.Object.FindObjectsOfType<SwarmBase>();
+		if (bodies.Length > 0)
+		{
+			at = bodies[0].transform.position;
+		}
+		lines.Add("swarm " + (swarm != null ? swarm.State : SwarmManager.SwarmState.NULL) + " at " + Round(at.x) + " " + Round(at.z));
+
+		Room room = RoomManager.Instance != null ? RoomManager.Instance.CurrentRoom : null;
+		lines.Add(room != null ? "room " + RoomNumber(room.name) + " " + room.roomType : "room none");
+
+		int pellets = 0;
+		foreach (Pellet p in UnityEngine.Object.FindObjectsOfType<Pellet>())
+		{
+			if (p.isAlive)
+			{
+				pellets++;
+			}
+		}
+		lines.Add("pellets " + pellets);
+
+		int enemies = 0;
+		foreach (Enemy e in UnityEngine.Object.FindObjectsOfType<Enemy>())
+		{
+			if (e.Alive)
+			{
+				enemies++;
+			}
+		}
+		foreach (EnemyChaser e in UnityEngine.Object.FindObjectsOfType<EnemyChaser>())
+		{
+			if (e.Alive)
+			{
+				enemies++;
+			}
+		}
+		lines.Add("enemies " + enemies);
+
+		foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
+		{
+			if (label.gameObject.activeInHierarchy && !string.IsNullOrEmpty(label.text))
+			{
+				lines.Add("label " + PathOf(label.transform) + ": " + label.text.Replace("\n", "\\n"));
+			}
+		}
+		return string.Join("\n", lines);
+	}
+
+	static string Round(float v)
+	{
+		float r = (float)Math.Round(v, 1, MidpointRounding.AwayFromZero);
+		return (r == 0f ? 0f : r).ToString("0.0", CultureInfo.InvariantCulture);
+	}
+
+	static string RoomNumber(string name)
+	{
+		int i = name.Length;
+		while (i > 0 && char.IsDigit(name[i - 1]))
+		{
+			i--;
+		}
+		return i < name.Length ? int.Parse(name.Substring(i)).ToString() : name;
+	}
+
+	static string PathOf(Transform t)
+	{
+		string path = t.name;
+		for (Transform p = t.parent; p != null; p = p.parent)
+		{
+			path = p.name + "/" + path;
+		}
+		return path;
+	}
+}

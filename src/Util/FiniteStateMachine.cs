@@ -1,0 +1,100 @@
+using System.Collections.Generic;
+
+namespace Welderix.Util
+{
+	/// <summary>
+	/// One state of a FiniteStateMachine; the machine sets Owner when the state is added.
+	/// </summary>
+	public abstract class FSMState<TOwner, TState>
+	{
+		public TOwner Owner;
+
+		public virtual void Enter()
+		{
+		}
+
+		public virtual void Execute()
+		{
+		}
+
+		public virtual void Exit()
+		{
+		}
+	}
+
+	/// <summary>
+	/// A state machine over an enum of states: Enter enters the first state given to Configure,
+	/// Execute runs the current state, ChangeState exits the current state and enters the new one.
+	/// </summary>
+	public class FiniteStateMachine<TOwner, TState>
+	{
+		#region Members
+		private TOwner _owner;
+		private Dictionary<TState, FSMState<TOwner, TState>> _states = new Dictionary<TState, FSMState<TOwner, TState>>();
+		private TState _first;
+		private TState _current;
+		private TState _previous;
+		private bool _entered;
+		#endregion
+
+		#region Constructor
+		public FiniteStateMachine(TOwner owner)
+		{
+			_owner = owner;
+		}
+		#endregion
+
+		#region Methods
+		public void AddState(TState id, FSMState<TOwner, TState> state)
+		{
+			state.Owner = _owner;
+			_states[id] = state;
+		}
+
+		public void Configure(TState first, TState previous)
+		{
+			_first = first;
+			_current = first;
+			_previous = previous;
+		}
+
+		public void Enter()
+		{
+			_current = _first;
+			_entered = true;
+			FSMState<TOwner, TState> state;
+			if (_states.TryGetValue(_current, out state))
+			{
+				state.Enter();
+			}
+		}
+
+		public void Execute()
+		{
+			FSMState<TOwner, TState> state;
+			if (_entered && _states.TryGetValue(_current, out state))
+			{
+				state.Execute();
+			}
+		}
+
+		public void ChangeState(TState next)
+		{
+			FSMState<TOwner, TState> state;
+			if (_entered && _states.TryGetValue(_current, out state))
+			{
+				state.Exit();
+			}
+
+			_previous = _current;
+			_current = next;
+			_entered = true;
+
+			if (_states.TryGetValue(_current, out state))
+			{
+				state.Enter();
+			}
+		}
+		#endregion
+	}
+}

@@ -1,0 +1,72 @@
+// Stand-in for MiniJSON (not its code): Deserialize hands parsing to System.Text.Json and returns plain collections.
+using System.Collections.Generic;
+using System.Text.Json;
+
+namespace MiniJSON
+{
+	public static class Json
+	{
+		/// <summary>
+		/// Objects become Dictionary&lt;string,object&gt;, arrays List&lt;object&gt;, numbers written with a point or
+		/// exponent double and others long, then string, bool and null. Text that is not JSON gives null.
+		/// </summary>
+		public static object Deserialize(string json)
+		{
+			if (json == null)
+			{
+				return null;
+			}
+			try
+			{
+				JsonDocumentOptions options = new JsonDocumentOptions();
+				options.AllowTrailingCommas = true;
+				options.CommentHandling = JsonCommentHandling.Skip;
+				using (JsonDocument doc = JsonDocument.Parse(json, options))
+				{
+					return Convert(doc.RootElement);
+				}
+			}
+			catch (JsonException)
+			{
+				return null;
+			}
+		}
+
+		static object Convert(JsonElement e)
+		{
+			switch (e.ValueKind)
+			{
+				case JsonValueKind.Object:
+					Dictionary<string, object> dict = new Dictionary<string, object>();
+					foreach (JsonProperty p in e.EnumerateObject())
+					{
+						dict[p.Name] = Convert(p.Value);
+					}
+					return dict;
+				case JsonValueKind.Array:
+					List<object> list = new List<object>();
+					foreach (JsonElement item in e.EnumerateArray())
+					{
+						list.Add(Convert(item));
+					}
+					return list;
+				case JsonValueKind.Number:
+					string raw = e.GetRawText();
+					long l;
+					if (raw.IndexOfAny(new char[] { '.', 'e', 'E' }) < 0 && e.TryGetInt64(out l))
+					{
+						return l;
+					}
+					return e.GetDouble();
+				case JsonValueKind.String:
+					return e.GetString();
+				case JsonValueKind.True:
+					return true;
+				case JsonValueKind.False:
+					return false;
+				default:
+					return null;
+			}
+		}
+	}
+}

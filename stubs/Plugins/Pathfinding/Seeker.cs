@@ -1,0 +1,60 @@
+// Stand-in for the A* Pathfinding Project's Seeker and AstarPath (not its code): a path is computed at once and handed back on a later frame.
+using Pathfinding;
+using UnityEngine;
+
+public class Seeker : MonoBehaviour
+{
+	Path mPending;
+	OnPathDelegate mCallback;
+	int mFrame;
+
+	/// <summary>
+	/// Computes p now and calls back from a later frame's Update (the path's own callback first). A newer
+	/// request replaces one not yet delivered; deactivating or destroying the object drops it.
+	/// </summary>
+	public Path StartPath(Path p, OnPathDelegate callback, int graphMask = -1)
+	{
+		p.Compute();
+		mPending = p;
+		mCallback = callback;
+		mFrame = Time.frameCount;
+		return p;
+	}
+
+	void Update()
+	{
+		if (mPending == null || Time.frameCount <= mFrame)
+		{
+			return;
+		}
+		Path p = mPending;
+		OnPathDelegate callback = mCallback;
+		mPending = null;
+		mCallback = null;
+		if (p.callback != null)
+		{
+			p.callback(p);
+		}
+		if (callback != null)
+		{
+			callback(p);
+		}
+	}
+
+	void OnEnable()
+	{
+		mPending = null;
+		mCallback = null;
+	}
+
+	void OnDisable()
+	{
+		mPending = null;
+		mCallback = null;
+	}
+}
+
+/// <summary>Named by src's delegates only.</summary>
+public class AstarPath : MonoBehaviour
+{
+}

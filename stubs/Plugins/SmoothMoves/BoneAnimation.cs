@@ -1,0 +1,154 @@
+// Stand-in for the SmoothMoves bone animation plugin (not its code): records the clip playing, its queue, clip states and colours; clips are blank art.
+// PlayMode is UnityEngine's (the engine stand-in declares it); SmoothMoves declares none.
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace SmoothMoves
+{
+	public delegate void UserTriggerDelegate(UserTriggerEvent triggerEvent);
+
+	public class UserTriggerEvent
+	{
+		public string tag;
+	}
+
+	/// <summary>Per-clip playback state.</summary>
+	public class AnimationStateSM
+	{
+		public string name;
+		public float speed = 1f;
+		public float time;
+	}
+
+	public class BoneAnimation : MonoBehaviour
+	{
+		public Renderer mRenderer;
+
+		string mCurrent;
+		float mElapsed;
+		readonly Queue<string> mQueue = new Queue<string>();
+		readonly Dictionary<string, AnimationStateSM> mStates = new Dictionary<string, AnimationStateSM>();
+		readonly Dictionary<string, Color> mBoneColors = new Dictionary<string, Color>();
+		Color mMeshColor = Color.white;
+		UserTriggerDelegate mUserTrigger;
+
+		/// <summary>The Animation on this object, added when missing (callers read it before this Awake may have run).</summary>
+		public new Animation animation
+		{
+			get
+			{
+				Animation a = GetComponent<Animation>();
+				if (a == null)
+				{
+					a = gameObject.AddComponent<Animation>();
+				}
+				return a;
+			}
+		}
+
+		void Awake()
+		{
+			if (mRenderer == null)
+			{
+				mRenderer = GetComponent<Renderer>();
+				if (mRenderer == null)
+				{
+					mRenderer = gameObject.AddComponent<MeshRenderer>();
+				}
+			}
+			Animation a = animation;
+		}
+
+		public AnimationStateSM this[string clip]
+		{
+			get
+			{
+				AnimationStateSM state;
+				if (!mStates.TryGetValue(clip, out state))
+				{
+					state = new AnimationStateSM();
+					state.name = clip;
+					mStates[clip] = state;
+				}
+				return state;
+			}
+		}
+
+		public void Play(string clip)
+		{
+			Play(clip, PlayMode.StopSameLayer);
+		}
+
+		public void Play(string clip, PlayMode mode)
+		{
+			mQueue.Clear();
+			Begin(clip);
+		}
+
+		/// <summary>Plays clip after the current one has run its length, or at once when nothing plays.</summary>
+		public void PlayQueued(string clip)
+		{
+			if (mCurrent == null)
+			{
+				Begin(clip);
+			}
+			else
+			{
+				mQueue.Enqueue(clip);
+			}
+		}
+
+		public void Stop()
+		{
+			mCurrent = null;
+			mQueue.Clear();
+			animation.Stop();
+		}
+
+		public void SetBoneColor(string bone, Color color)
+		{
+			mBoneColors[bone] = color;
+		}
+
+		public void SetBoneColor(string bone, Color color, float blendWeight)
+		{
+			mBoneColors[bone] = color;
+		}
+
+		public void SetMeshColor(Color color)
+		{
+			mMeshColor = color;
+		}
+
+		public void RegisterUserTriggerDelegate(UserTriggerDelegate handler)
+		{
+			mUserTrigger += handler;
+		}
+
+		void Begin(string clip)
+		{
+			mCurrent = clip;
+			mElapsed = 0f;
+			this[clip].time = 0f;
+			animation.Play(clip);
+		}
+
+		void Update()
+		{
+			if (mCurrent == null)
+			{
+				return;
+			}
+			Animation a = animation;
+			if (!a.enabled)
+			{
+				return;
+			}
+			mElapsed += Time.deltaTime;
+			if (mQueue.Count > 0 && mElapsed >= a[mCurrent].length)
+			{
+				Begin(mQueue.Dequeue());
+			}
+		}
+	}
+}

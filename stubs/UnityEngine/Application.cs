@@ -1,0 +1,238 @@
+// Stand-in for Unity's Application, PlayerPrefs, Resources and Debug (not Unity's code): a desktop player whose
+// levels are built by registered scene builders, prefs in a text file under persistentDataPath, resources from a
+// registered table or text files, and log lines on standard output.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Text;
+
+namespace UnityEngine
+{
+	public enum RuntimePlatform
+	{
+		OSXEditor,
+		OSXPlayer,
+		WindowsPlayer,
+		WindowsEditor,
+		IPhonePlayer,
+		Android,
+		LinuxPlayer
+	}
+
+	public static class Application
+	{
+		// Recorded only: the host steps fixed frames of 1/30 s.
+		public static int targetFrameRate { get; set; } = -1;
+		public static RuntimePlatform platform { get { return RuntimePlatform.WindowsPlayer; } }
+		public static bool isEditor { get { return false; } }
+
+		// $PLAYER_DATA_DIR, or ./data; read (and created) on every access.
+		public static string persistentDataPath
+		{
+			get
+			{
+				string path = Environment.GetEnvironmentVariable("PLAYER_DATA_DIR");
+				if (string.IsNullOrEmpty(path))
+				{
+					path = Path.Combine(Directory.GetCurrentDirectory(), "data");
+				}
+				Directory.CreateDirectory(path);
+				return path;
+			}
+		}
+
+		// Built on the next frame by the builder registered with Engine.RegisterScene; done on a later frame.
+		public static AsyncOperation LoadLevelAdditiveAsync(string levelName)
+		{
+			return Engine.QueueLoad(levelName);
+		}
+
+		public static void Quit()
+		{
+			Engine.QuitRequested = true;
+		}
+
+		public static void OpenURL(string url)
+		{
+			Debug.Log("OpenURL " + url);
+		}
+	}
+
+	// Kept in <persistentDataPath>/prefs.txt, one "key<TAB>type<TAB>value" a line; every change is written.
+	public static class PlayerPrefs
+	{
+		static Dictionary<string, string> values;
+
+		static string FilePath { get { return Path.Combine(Application.persistentDataPath, "prefs.txt"); } }
+
+		static Dictionary<string, string> Values
+		{
+			get
+			{
+				if (values == null)
+				{
+					values = new Dictionary<string, string>();
+					if (File.Exists(FilePath))
+					{
+						foreach (string line in File.ReadAllLines(FilePath))
+						{
+							string[] parts = line.Split('\t');
+							if (parts.Length == 3)
+							{
+								values[Unescape(parts[0])] = parts[1] + ":" + Unescape(parts[2]);
+							}
+						}
+					}
+				}
+				return values;
+			}
+		}
+
+		internal static void Unload()
+		{
+			values = null;
+		}
+
+		public static bool HasKey(string key) { return Values.ContainsKey(key); }
+		public static int GetInt(string key, int defaultValue = 0) { return Get(key, "i", defaultValue, s => int.Parse(s, CultureInfo.InvariantCulture)); }
+		public static float GetFloat(string key, float defaultValue = 0f) { return Get(key, "f", defaultValue, s => float.Parse(s, CultureInfo.InvariantCulture)); }
+		public static string GetString(string key, string defaultValue = "") { return Get(key, "s", defaultValue, s => s); }
+		public static void SetInt(string key, int value) { Set(key, "i", value.ToString(CultureInfo.InvariantCulture)); }
+		public static void SetFloat(string key, float value) { Set(key, "f", value.ToString("R", CultureInfo.InvariantCulture)); }
+		public static void SetString(string key, string value) { Set(key, "s", value ?? ""); }
+
+		public static void DeleteKey(string key)
+		{
+			Values.Remove(key);
+			Save();
+		}
+
+		public static void DeleteAll()
+		{
+			Values.Clear();
+			Save();
+		}
+
+		public static void Save()
+		{
+			StringBuilder sb = new StringBuilder();
+			foreach (KeyValuePair<string, string> kv in Values)
+			{
+				int colon = kv.Value.IndexOf(':');
+				sb.Append(Escape(kv.Key)).Append('\t').Append(kv.Value.Substring(0, colon)).Append('\t').Append(Escape(kv.Value.Substring(colon + 1))).Append('\n');
+			}
+			File.WriteAllText(FilePath, sb.ToString());
+		}
+
+		static T Get<T>(string key, string type, T defaultValue, Func<string, T> parse)
+		{
+			string v;
+			if (Values.TryGetValue(key, out v) && v.StartsWith(type + ":"))
+			{
+				return parse(v.Substring(2));
+			}
+			return defaultValue;
+		}
+
+		static void Set(string key, string type, string value)
+		{
+			Values[key] = type + ":" + value;
+			Save();
+		}
+
+		static string Escape(string s)
+		{
+			return s.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\n", "\\n").Replace("\r", "\\r");
+		}
+
+		static string Unescape(string s)
+		{
+			StringBuilder sb = new StringBuilder();
+			for (int i = 0; i < s.Length; i++)
+			{
+				char c = s[i];
+				if (c == '\\' && i + 1 < s.Length)
+				{
+					char n = s[++i];
+					sb.Append(n == 't' ? '\t' : n == 'n' ? '\n' : n == 'r' ? '\r' : n);
+				}
+				else
+				{
+					sb.Append(c);
+				}
+			}
+			return sb.ToString();
+		}
+	}
+
+	public static class Resources
+	{
+		public static Object Load(string path)
+		{
+			return Load(path, typeof(Object));
+		}
+
+		public static T Load<T>(string path) where T : Object
+		{
+			return Load(path, typeof(T)) as T;
+		}
+
+		// The registered table first; else a TextAsset from <AppContext.BaseDirectory>/Resources/<path>.<any extension>.
+		public static Object Load(string path, Type type)
+		{
+			Object asset;
+			if (Engine.resources.TryGetValue(path, out asset) && asset)
+			{
+				return type.IsInstanceOfType(asset) ? asset : null;
+			}
+			if (!type.IsAssignableFrom(typeof(TextAsset)))
+			{
+				return null;
+			}
+			string dir = Path.Combine(AppContext.BaseDirectory, "Resources", Path.GetDirectoryName(path) ?? "");
+			if (!Directory.Exists(dir))
+			{
+				return null;
+			}
+			string[] files = Directory.GetFiles(dir, Path.GetFileName(path) + ".*");
+			if (files.Length == 0)
+			{
+				return null;
+			}
+			Array.Sort(files, StringComparer.Ordinal);
+			TextAsset text = new TextAsset(File.ReadAllText(files[0]));
+			text.name = Path.GetFileName(path);
+			Engine.resources[path] = text;
+			return text;
+		}
+
+		public static AsyncOperation UnloadUnusedAssets()
+		{
+			return new AsyncOperation { isDone = true };
+		}
+	}
+
+	public static class Debug
+	{
+		public static void Log(object message) { Write("", message); }
+		public static void Log(object message, Object context) { Write("", message); }
+		public static void LogWarning(object message) { Write("Warning: ", message); }
+		public static void LogWarning(object message, Object context) { Write("Warning: ", message); }
+		public static void LogError(object message) { Write("Error: ", message); }
+		public static void LogError(object message, Object context) { Write("Error: ", message); }
+
+		// The exception's type and message, and the top of its stack.
+		public static void LogException(Exception e)
+		{
+			string top = (e.StackTrace ?? "").Split('\n')[0].Trim();
+			LogError(e.GetType().Name + ": " + e.Message + (top.Length > 0 ? " (" + top + ")" : ""));
+		}
+
+		static void Write(string prefix, object message)
+		{
+			string text = message == null ? "Null" : message.ToString();
+			Console.Out.WriteLine(prefix + text.Replace("\r", "").Replace('\n', ' '));
+		}
+	}
+}

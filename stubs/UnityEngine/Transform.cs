@@ -1,0 +1,262 @@
+// Stand-in for Unity's Transform (not Unity's code): a local position/rotation/scale under an optional parent;
+// world values are composed through the parents; re-parenting keeps the world pose by default.
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Transform : Component, IEnumerable
+	{
+		internal Vector3 m_LocalPosition;
+		internal Quaternion m_LocalRotation = Quaternion.identity;
+		internal Vector3 m_LocalScale = Vector3.one;
+		internal Transform m_Parent;
+		internal readonly List<Transform> children = new List<Transform>();
+
+		internal Transform()
+		{
+		}
+
+		public Vector3 localPosition
+		{
+			get { return m_LocalPosition; }
+			set { m_LocalPosition = value; }
+		}
+
+		public Quaternion localRotation
+		{
+			get { return m_LocalRotation; }
+			set { m_LocalRotation = value; }
+		}
+
+		public Vector3 localScale
+		{
+			get { return m_LocalScale; }
+			set { m_LocalScale = value; }
+		}
+
+		public Vector3 position
+		{
+			get { return m_Parent is null ? m_LocalPosition : m_Parent.TransformPoint(m_LocalPosition); }
+			set { m_LocalPosition = m_Parent is null ? value : m_Parent.InverseTransformPoint(value); }
+		}
+
+		public Quaternion rotation
+		{
+			get { return m_Parent is null ? m_LocalRotation : m_Parent.rotation * m_LocalRotation; }
+			set { m_LocalRotation = m_Parent is null ? value : Quaternion.Inverse(m_Parent.rotation) * value; }
+		}
+
+		public Vector3 eulerAngles
+		{
+			get { return rotation.eulerAngles; }
+			set { rotation = Quaternion.Euler(value); }
+		}
+
+		public Vector3 localEulerAngles
+		{
+			get { return m_LocalRotation.eulerAngles; }
+			set { m_LocalRotation = Quaternion.Euler(value); }
+		}
+
+		// Product of the scales up the chain (rotation skew ignored).
+		public Vector3 lossyScale
+		{
+			get { return m_Parent is null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale); }
+		}
+
+		public Vector3 forward { get { return rotation * Vector3.forward; } }
+		public Vector3 right { get { return rotation * Vector3.right; } }
+		public Vector3 up { get { return rotation * Vector3.up; } }
+
+		public Transform parent
+		{
+			get { return m_Parent; }
+			set { SetParent(value, true); }
+		}
+
+		public Transform root
+		{
+			get
+			{
+				Transform t = this;
+				while (t.m_Parent is not null)
+				{
+					t = t.m_Parent;
+				}
+				return t;
+			}
+		}
+
+		public int childCount { get { return children.Count; } }
+
+		public void SetParent(Transform newParent)
+		{
+			SetParent(newParent, true);
+		}
+
+		public void SetParent(Transform newParent, bool worldPositionStays)
+		{
+			if (ReferenceEquals(newParent, m_Parent))
+			{
+				return;
+			}
+			for (Transform t = newParent; t is not null; t = t.m_Parent)
+			{
+				if (ReferenceEquals(t, this))
+				{
+					Debug.LogError("Cannot make " + name + " a child of its own descendant " + newParent.name + ".");
+					return;
+				}
+			}
+			bool was = m_GameObject.Live;
+			Vector3 p = position, s = lossyScale;
+			Quaternion r = rotation;
+			if (m_Parent is not null)
+			{
+				m_Parent.children.Remove(this);
+			}
+			m_Parent = newParent;
+			if (newParent is not null)
+			{
+				newParent.children.Add(this);
+			}
+			if (worldPositionStays)
+			{
+				rotation = r;
+				position = p;
+				Vector3 ps = newParent is null ? Vector3.one : newParent.lossyScale;
+				m_LocalScale = new Vector3(Div(s.x, ps.x), Div(s.y, ps.y), Div(s.z, ps.z));
+			}
+			bool now = m_GameObject.Live;
+			if (now && !was)
+			{
+				Engine.Activated(m_GameObject);
+			}
+			else if (was && !now)
+			{
+				Engine.Deactivated(m_GameObject);
+			}
+		}
+
+		static float Div(float a, float b)
+		{
+			return b == 0f ? 0f : a / b;
+		}
+
+		public Transform GetChild(int index)
+		{
+			return children[index];
+		}
+
+		// A direct child by name, or a path "a/b" down through children.
+		public Transform Find(string name)
+		{
+			Transform t = this;
+			foreach (string part in name.Split('/'))
+			{
+				Transform next = null;
+				foreach (Transform c in t.children)
+				{
+					if (c.name == part)
+					{
+						next = c;
+						break;
+					}
+				}
+				if (next is null)
+				{
+					return null;
+				}
+				t = next;
+			}
+			return t;
+		}
+
+		public Transform FindChild(string name)
+		{
+			return Find(name);
+		}
+
+		public Vector3 TransformPoint(Vector3 p)
+		{
+			Vector3 q = m_LocalPosition + m_LocalRotation * Vector3.Scale(m_LocalScale, p);
+			return m_Parent is null ? q : m_Parent.TransformPoint(q);
+		}
+
+		public Vector3 InverseTransformPoint(Vector3 p)
+		{
+			Vector3 q = m_Parent is null ? p : m_Parent.InverseTransformPoint(p);
+			q = Quaternion.Inverse(m_LocalRotation) * (q - m_LocalPosition);
+			return new Vector3(Div(q.x, m_LocalScale.x), Div(q.y, m_LocalScale.y), Div(q.z, m_LocalScale.z));
+		}
+
+		public Vector3 TransformDirection(Vector3 d)
+		{
+			return rotation * d;
+		}
+
+		public Vector3 InverseTransformDirection(Vector3 d)
+		{
+			return Quaternion.Inverse(rotation) * d;
+		}
+
+		// Along the object's own axes.
+		public void Translate(Vector3 translation)
+		{
+			position += rotation * translation;
+		}
+
+		public void Translate(float x, float y, float z)
+		{
+			Translate(new Vector3(x, y, z));
+		}
+
+		// About the object's own axes.
+		public void Rotate(Vector3 eulerAngles)
+		{
+			m_LocalRotation = m_LocalRotation * Quaternion.Euler(eulerAngles);
+		}
+
+		public void Rotate(float x, float y, float z)
+		{
+			Rotate(new Vector3(x, y, z));
+		}
+
+		public void LookAt(Vector3 worldPosition)
+		{
+			LookAt(worldPosition, Vector3.up);
+		}
+
+		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+		{
+			Vector3 d = worldPosition - position;
+			if (d.sqrMagnitude > 1e-12f)
+			{
+				rotation = Quaternion.LookRotation(d, worldUp);
+			}
+		}
+
+		public void LookAt(Transform target)
+		{
+			LookAt(target.position, Vector3.up);
+		}
+
+		public bool IsChildOf(Transform other)
+		{
+			for (Transform t = this; t is not null; t = t.m_Parent)
+			{
+				if (ReferenceEquals(t, other))
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
+		public IEnumerator GetEnumerator()
+		{
+			return children.ToArray().GetEnumerator();
+		}
+	}
+}
