@@ -412,7 +412,7 @@ public class PanelEndgame : MonoBehaviour
                 break;
             case PrizeType.RETRY:
                 val = 3;
-                ScoreManager.Instance.AddRetry(2);
+                ScoreManager.Instance.AddRetry(val);
                 prizeString = "+" + val.ToString() + " " + Localization.Localize("PrizeHammers");
                 break;
             case PrizeType.REVIVE:

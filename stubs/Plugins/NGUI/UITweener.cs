@@ -77,7 +77,7 @@ public class UITweener : MonoBehaviour
 			enabled = false;
 			if (!string.IsNullOrEmpty(callWhenFinished))
 			{
-				gameObject.SendMessage(callWhenFinished, null);
+				gameObject.SendMessage(callWhenFinished);
 			}
 		}
 	}
