@@ -1,6 +1,5 @@
 // The start program's scene code: builds in code the main scene, its prefabs and the four room scenes
 // that the editor's scene files held, as the scripts in src/ expect them.
-using System;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
@@ -179,12 +178,8 @@ public static class MainScene
 		objects.EnemyChaserObj = Asset(chaser);
 
 		GameObject power = Make("PowerPellet", null, Vector3.zero, LayerBonus);
-		PowerPellet powerScript = Add<PowerPellet>(power);
-		Add<Seeker>(power);
+		Add<PowerPellet>(power).animBase = Bones("Anim", power.transform, Vector3.zero);
 		Sphere(power, 1.5f);
-		Bones("Anim", power.transform, Vector3.zero);
-		Vfx("VFX", power.transform);
-		Wire(powerScript);
 		objects.PowerPelletObj = Asset(power);
 
 		GameObject bonus = Make("Bonus", null, Vector3.zero, LayerBonus);
@@ -397,41 +392,6 @@ public static class MainScene
 		BoxCollider box = Add<BoxCollider>(go);
 		box.size = size;
 		return box;
-	}
-
-	/// <summary>Fills a behaviour's unset component fields (public or [SerializeField]) with the first match in its hierarchy.</summary>
-	static void Wire(MonoBehaviour behaviour)
-	{
-		foreach (FieldInfo f in behaviour.GetType().GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
-		{
-			bool serialized = f.IsPublic || f.IsDefined(typeof(SerializeField), false);
-			if (serialized && typeof(Component).IsAssignableFrom(f.FieldType) && (f.GetValue(behaviour) as Component) == null)
-			{
-				Component found = Find(behaviour.transform, f.FieldType);
-				if (found != null)
-				{
-					f.SetValue(behaviour, found);
-				}
-			}
-		}
-	}
-
-	static Component Find(Transform t, Type type)
-	{
-		Component c = t.GetComponent(type);
-		if (c != null)
-		{
-			return c;
-		}
-		for (int i = 0; i < t.childCount; i++)
-		{
-			c = Find(t.GetChild(i), type);
-			if (c != null)
-			{
-				return c;
-			}
-		}
-		return null;
 	}
 
 	#endregion
