@@ -242,7 +242,8 @@ public class Commands
 
 		foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
 		{
-			if (label.gameObject.activeInHierarchy && !string.IsNullOrEmpty(label.text))
+			// A label faded out (alpha 0) is not on screen.
+			if (label.gameObject.activeInHierarchy && label.alpha > 0f && !string.IsNullOrEmpty(label.text))
 			{
 				lines.Add("label " + PathOf(label.transform) + ": " + label.text.Replace("\n", "\\n"));
 			}

@@ -258,6 +258,7 @@ public static class UiScene
 		Transform t = p.transform;
 		p.tween = Fade(p.gameObject);	// on the panel: its callback is the panel's OnTween_Disable
 		p.spriteTutorial = Sprite("SpriteTutorial", t, "Tutorial_01");
+		Label("LabelTitle", t, "How to play");
 		p.circleColor = new Color(1f, 0.8f, 0f, 1f);
 		Transform circles = Obj("Circles", t).transform;
 		p.spriteCircles = new UISprite[4];	// one circle per tutorial page
