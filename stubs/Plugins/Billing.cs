@@ -43,7 +43,7 @@ public static class Billing
 			p.Id = id;
 			p.Title = "Hammer pack " + pack;
 			p.Price = pack == 1 ? "$0.99" : pack == 2 ? "$2.99" : "$4.99";
-			p.Description = "A pack of hammers for the globber (pack " + pack + ")";
+			p.Description = "A pack of hammers (pack " + pack + ")";
 			products.Add(p);
 		}
 		PluginDispatcher.Later(delegate { callback(products); });
