@@ -248,6 +248,7 @@ namespace UnityEngine
 	}
 
 	// isPlaying from Play until Stop, or until the clip's length in game seconds when not looping.
+	// Play logs the channel (the object's name), the clip and the volume, so the routing shows.
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
@@ -268,6 +269,7 @@ namespace UnityEngine
 		{
 			playing = true;
 			startTime = Time.time;
+			Debug.Log("[Audio] " + name + " plays " + (clip != null ? clip.name : "nothing") + " at volume " + volume.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture));
 		}
 
 		public void Stop() { playing = false; }
