@@ -57,7 +57,7 @@ public static class UiScene
 	{
 		PanelLoad p = Panel<PanelLoad>(r);
 		Transform t = p.transform;
-		p.labelLoad = Label("LabelLoad", t, "Loading...");
+		p.labelLoad = Label("LabelLoad", t, Localization.Localize("LoadText1"));	// the scene's first hint
 		p.progressBar = Add<UISlider>("ProgressBar", t);
 		p.spriteGlobber = Sprite("SpriteGlobber", t, "Globber", -0.5f);
 		Transform pellets = Obj("Pellets", t).transform;
