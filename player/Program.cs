@@ -8,6 +8,7 @@ public static class Program
 	public static int Main()
 	{
 		Engine.Reset();
+		UnityEngine.Random.seed = 7;
 		MainScene.Build();
 		Commands commands = new Commands();
 
