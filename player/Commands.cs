@@ -223,22 +223,45 @@ public class Commands
 		}
 		lines.Add("pellets " + pellets);
 
-		int enemies = 0;
+		// Each living enemy, the power pellet and the helpers, so a script can see chases and the power-up.
+		List<string> dangers = new List<string>();
 		foreach (Enemy e in UnityEngine.Object.FindObjectsOfType<Enemy>())
 		{
 			if (e.Alive)
 			{
-				enemies++;
+				dangers.Add("enemy " + e.name + " " + e._state + " at " + Round(e.transform.position.x) + " " + Round(e.transform.position.z));
 			}
 		}
 		foreach (EnemyChaser e in UnityEngine.Object.FindObjectsOfType<EnemyChaser>())
 		{
 			if (e.Alive)
 			{
-				enemies++;
+				dangers.Add("enemy chaser " + e._state + " at " + Round(e.transform.position.x) + " " + Round(e.transform.position.z));
 			}
 		}
-		lines.Add("enemies " + enemies);
+		lines.Add("enemies " + dangers.Count);
+		foreach (PowerPellet p in UnityEngine.Object.FindObjectsOfType<PowerPellet>())
+		{
+			if (p.Alive)
+			{
+				dangers.Add("power pellet at " + Round(p.transform.position.x) + " " + Round(p.transform.position.z));
+			}
+		}
+		int helpers = 0;
+		Vector3 sum = Vector3.zero;
+		foreach (Swarmling s in UnityEngine.Object.FindObjectsOfType<Swarmling>())
+		{
+			if (s._state != Swarmling.States.Inactive)
+			{
+				helpers++;
+				sum += s.transform.position;
+			}
+		}
+		if (helpers > 0)
+		{
+			dangers.Add("helpers " + helpers + " around " + Round(sum.x / helpers) + " " + Round(sum.z / helpers));
+		}
+		lines.AddRange(dangers);
 
 		foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
 		{

@@ -371,8 +371,8 @@ public class Enemy : MonoBehaviour
 				else
 				{
 					ChangeState (Enemy.States.Attack);
-					SwarmManager.Instance.ChangeState (SwarmManager.SwarmState.DEATH);
 					ScoreManager.Instance.ChaserDeath = false;
+					SwarmManager.Instance.ChangeState (SwarmManager.SwarmState.DEATH);
 				}
 				break;
 		}

@@ -236,8 +236,8 @@ public class EnemyChaser : MonoBehaviour
 				}
 				else
 				{
-					SwarmManager.Instance.ChangeState(SwarmManager.SwarmState.DEATH);
 					ScoreManager.Instance.ChaserDeath = true;
+					SwarmManager.Instance.ChangeState(SwarmManager.SwarmState.DEATH);
 				}
 				break;
 		}
