@@ -9,9 +9,7 @@ public static class Billing
 	public class Product
 	{
 		public string Id;
-		public string Title;
 		public string Price;
-		public string Description;
 	}
 	#endregion
 
@@ -41,9 +39,7 @@ public static class Billing
 			int pack = PackOf(id);
 			Product p = new Product();
 			p.Id = id;
-			p.Title = "Hammer pack " + pack;
 			p.Price = pack == 1 ? "$0.99" : pack == 2 ? "$2.99" : "$4.99";
-			p.Description = "A pack of hammers (pack " + pack + ")";
 			products.Add(p);
 		}
 		PluginDispatcher.Later(delegate { callback(products); });

@@ -6,7 +6,6 @@ public class UITweener : MonoBehaviour
 	public enum Style
 	{
 		Once,
-		Loop,
 		PingPong,
 	}
 
@@ -17,11 +16,6 @@ public class UITweener : MonoBehaviour
 
 	float mFactor;
 	float mDirection = 1f;
-
-	public float tweenFactor
-	{
-		get { return mFactor; }
-	}
 
 	/// <summary>Plays towards 1 (forward) or back towards 0 from where the tween stands.</summary>
 	public void Play(bool forward)
@@ -49,13 +43,6 @@ public class UITweener : MonoBehaviour
 			{
 				mFactor = Mathf.Clamp01(mFactor);
 				finished = true;
-			}
-		}
-		else if (style == Style.Loop)
-		{
-			if (mFactor > 1f || mFactor < 0f)
-			{
-				mFactor -= Mathf.Floor(mFactor);
 			}
 		}
 		else

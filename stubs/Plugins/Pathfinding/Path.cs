@@ -8,24 +8,18 @@ namespace Pathfinding
 	public class Path
 	{
 		public bool error;
-		public string errorLog = "";
 		public List<Vector3> vectorPath = new List<Vector3>();
-		/// <summary>Called before the seeker's own callback.</summary>
-		public OnPathDelegate callback;
 
 		protected Vector3 startPoint;
 		protected Vector3 endPoint;
-		readonly List<object> mClaims = new List<object>();
 
-		/// <summary>Marks the path as held by o, until Release(o).</summary>
+		/// <summary>Paths are never pooled here, so holding one changes nothing.</summary>
 		public void Claim(object o)
 		{
-			mClaims.Add(o);
 		}
 
 		public void Release(object o)
 		{
-			mClaims.Remove(o);
 		}
 
 		/// <summary>Fills vectorPath from the walkable area as it stands now; a start off it is an error.</summary>
@@ -33,14 +27,12 @@ namespace Pathfinding
 		{
 			vectorPath.Clear();
 			error = false;
-			errorLog = "";
 			List<WalkableArea.Box> boxes = WalkableArea.Boxes();
 			Vector3 start = startPoint;
 			Vector3 onFloor;
 			if (!WalkableArea.Nearest(boxes, start, out onFloor) || WalkableArea.FlatDistance(start, onFloor) > WalkableArea.Tolerance)
 			{
 				error = true;
-				errorLog = "Start point is not on the walkable area: " + start;
 				return;
 			}
 			Vector3 end;
@@ -74,7 +66,6 @@ namespace Pathfinding
 			ABPath p = new ABPath();
 			p.startPoint = start;
 			p.endPoint = end;
-			p.callback = callback;
 			return p;
 		}
 	}
@@ -87,7 +78,6 @@ namespace Pathfinding
 			RandomPath p = new RandomPath();
 			p.startPoint = start;
 			p.endPoint = start + RandomFlatDirection() * (length / 1000f);
-			p.callback = callback;
 			return p;
 		}
 	}
@@ -103,7 +93,6 @@ namespace Pathfinding
 			FleePath p = new FleePath();
 			p.startPoint = start;
 			p.endPoint = start + away * (length / 1000f);
-			p.callback = callback;
 			return p;
 		}
 	}

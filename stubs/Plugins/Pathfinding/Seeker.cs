@@ -9,7 +9,7 @@ public class Seeker : MonoBehaviour
 	int mFrame;
 
 	/// <summary>
-	/// Computes p now and calls back from a later frame's Update (the path's own callback first). A newer
+	/// Computes p now and calls back from a later frame's Update. A newer
 	/// request replaces one not yet delivered; deactivating or destroying the object drops it.
 	/// </summary>
 	public Path StartPath(Path p, OnPathDelegate callback, int graphMask = -1)
@@ -31,10 +31,6 @@ public class Seeker : MonoBehaviour
 		OnPathDelegate callback = mCallback;
 		mPending = null;
 		mCallback = null;
-		if (p.callback != null)
-		{
-			p.callback(p);
-		}
 		if (callback != null)
 		{
 			callback(p);

@@ -106,7 +106,6 @@ public enum AdMobBanner
 public enum AdMobLocation
 {
 	TopCenter,
-	BottomCenter,
 }
 
 public static class AdMob

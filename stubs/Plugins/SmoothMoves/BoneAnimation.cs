@@ -1,4 +1,4 @@
-// Stand-in for the SmoothMoves bone animation plugin (not its code): records the clip playing, its queue, clip states and colours; clips are blank art.
+// Stand-in for the SmoothMoves bone animation plugin (not its code): records the clip playing, its queue and clip speeds; clips are blank art.
 // PlayMode is UnityEngine's (the engine stand-in declares it); SmoothMoves declares none.
 using System.Collections.Generic;
 using UnityEngine;
@@ -15,9 +15,7 @@ namespace SmoothMoves
 	/// <summary>Per-clip playback state.</summary>
 	public class AnimationStateSM
 	{
-		public string name;
 		public float speed = 1f;
-		public float time;
 	}
 
 	public class BoneAnimation : MonoBehaviour
@@ -28,9 +26,6 @@ namespace SmoothMoves
 		float mElapsed;
 		readonly Queue<string> mQueue = new Queue<string>();
 		readonly Dictionary<string, AnimationStateSM> mStates = new Dictionary<string, AnimationStateSM>();
-		readonly Dictionary<string, Color> mBoneColors = new Dictionary<string, Color>();
-		Color mMeshColor = Color.white;
-		UserTriggerDelegate mUserTrigger;
 
 		/// <summary>The Animation on this object, added when missing (callers read it before this Awake may have run).</summary>
 		public new Animation animation
@@ -67,7 +62,6 @@ namespace SmoothMoves
 				if (!mStates.TryGetValue(clip, out state))
 				{
 					state = new AnimationStateSM();
-					state.name = clip;
 					mStates[clip] = state;
 				}
 				return state;
@@ -107,29 +101,25 @@ namespace SmoothMoves
 
 		public void SetBoneColor(string bone, Color color)
 		{
-			mBoneColors[bone] = color;
 		}
 
 		public void SetBoneColor(string bone, Color color, float blendWeight)
 		{
-			mBoneColors[bone] = color;
 		}
 
 		public void SetMeshColor(Color color)
 		{
-			mMeshColor = color;
 		}
 
+		/// <summary>Clips here carry no user triggers, so the handler is never called.</summary>
 		public void RegisterUserTriggerDelegate(UserTriggerDelegate handler)
 		{
-			mUserTrigger += handler;
 		}
 
 		void Begin(string clip)
 		{
 			mCurrent = clip;
 			mElapsed = 0f;
-			this[clip].time = 0f;
 			animation.Play(clip);
 		}
 
