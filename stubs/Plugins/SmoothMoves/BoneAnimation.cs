@@ -1,4 +1,4 @@
-// Stand-in for the SmoothMoves bone animation plugin (not its code): records the clip playing, its queue and clip speeds; clips are blank art.
+// Stand-in for the SmoothMoves bone animation plugin (not its code): records the clip playing, its queue, clip speeds and colours; clips are blank art.
 // PlayMode is UnityEngine's (the engine stand-in declares it); SmoothMoves declares none.
 using System.Collections.Generic;
 using UnityEngine;
@@ -26,6 +26,8 @@ namespace SmoothMoves
 		float mElapsed;
 		readonly Queue<string> mQueue = new Queue<string>();
 		readonly Dictionary<string, AnimationStateSM> mStates = new Dictionary<string, AnimationStateSM>();
+		readonly Dictionary<string, Color> mBoneColors = new Dictionary<string, Color>();
+		Color mMeshColor = Color.white;
 
 		/// <summary>The Animation on this object, added when missing (callers read it before this Awake may have run).</summary>
 		public new Animation animation
@@ -101,14 +103,17 @@ namespace SmoothMoves
 
 		public void SetBoneColor(string bone, Color color)
 		{
+			mBoneColors[bone] = color;
 		}
 
 		public void SetBoneColor(string bone, Color color, float blendWeight)
 		{
+			mBoneColors[bone] = color;
 		}
 
 		public void SetMeshColor(Color color)
 		{
+			mMeshColor = color;
 		}
 
 		/// <summary>Clips here carry no user triggers, so the handler is never called.</summary>
