@@ -11,13 +11,9 @@ namespace UnityEngine
 {
 	public enum RuntimePlatform
 	{
-		OSXEditor,
-		OSXPlayer,
 		WindowsPlayer,
-		WindowsEditor,
 		IPhonePlayer,
-		Android,
-		LinuxPlayer
+		Android
 	}
 
 	public static class Application
@@ -25,7 +21,6 @@ namespace UnityEngine
 		// Recorded only: the host steps fixed frames of 1/30 s.
 		public static int targetFrameRate { get; set; } = -1;
 		public static RuntimePlatform platform { get { return RuntimePlatform.WindowsPlayer; } }
-		public static bool isEditor { get { return false; } }
 
 		// $PLAYER_DATA_DIR, or ./data; read (and created) on every access.
 		public static string persistentDataPath
@@ -96,23 +91,7 @@ namespace UnityEngine
 
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
 		public static int GetInt(string key, int defaultValue = 0) { return Get(key, "i", defaultValue, s => int.Parse(s, CultureInfo.InvariantCulture)); }
-		public static float GetFloat(string key, float defaultValue = 0f) { return Get(key, "f", defaultValue, s => float.Parse(s, CultureInfo.InvariantCulture)); }
-		public static string GetString(string key, string defaultValue = "") { return Get(key, "s", defaultValue, s => s); }
 		public static void SetInt(string key, int value) { Set(key, "i", value.ToString(CultureInfo.InvariantCulture)); }
-		public static void SetFloat(string key, float value) { Set(key, "f", value.ToString("R", CultureInfo.InvariantCulture)); }
-		public static void SetString(string key, string value) { Set(key, "s", value ?? ""); }
-
-		public static void DeleteKey(string key)
-		{
-			Values.Remove(key);
-			Save();
-		}
-
-		public static void DeleteAll()
-		{
-			Values.Clear();
-			Save();
-		}
 
 		public static void Save()
 		{
@@ -168,16 +147,6 @@ namespace UnityEngine
 
 	public static class Resources
 	{
-		public static Object Load(string path)
-		{
-			return Load(path, typeof(Object));
-		}
-
-		public static T Load<T>(string path) where T : Object
-		{
-			return Load(path, typeof(T)) as T;
-		}
-
 		// The registered table first; else a TextAsset from <AppContext.BaseDirectory>/Resources/<path>.<any extension>.
 		public static Object Load(string path, Type type)
 		{
@@ -216,11 +185,8 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { Write("", message); }
-		public static void Log(object message, Object context) { Write("", message); }
 		public static void LogWarning(object message) { Write("Warning: ", message); }
-		public static void LogWarning(object message, Object context) { Write("Warning: ", message); }
 		public static void LogError(object message) { Write("Error: ", message); }
-		public static void LogError(object message, Object context) { Write("Error: ", message); }
 
 		// The exception's type and message, and the top of its stack.
 		public static void LogException(Exception e)

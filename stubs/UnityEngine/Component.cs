@@ -1,5 +1,5 @@
 // Stand-in for Unity's Component, Behaviour and MonoBehaviour (not Unity's code): forwarding to the GameObject,
-// the enabled flag, coroutines (by routine or by method name) and Invoke; plus the yield instructions.
+// the enabled flag and coroutines (by routine or by method name); plus the yield instructions.
 using System;
 using System.Collections;
 using System.Reflection;
@@ -19,27 +19,13 @@ namespace UnityEngine
 			set { m_GameObject.name = value; }
 		}
 
-		public string tag
-		{
-			get { return m_GameObject.tag; }
-			set { m_GameObject.tag = value; }
-		}
-
-		public bool CompareTag(string tag) { return m_GameObject.tag == tag; }
 		public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
 		public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
-		public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
-		public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
-		public void SendMessage(string methodName) { m_GameObject.SendMessage(methodName, null); }
-		public void SendMessage(string methodName, object value) { m_GameObject.SendMessage(methodName, value); }
 
 		public Collider collider { get { return m_GameObject.GetComponent<Collider>(); } }
 		public Renderer renderer { get { return m_GameObject.GetComponent<Renderer>(); } }
 		public Animation animation { get { return m_GameObject.GetComponent<Animation>(); } }
 		public ParticleSystem particleSystem { get { return m_GameObject.GetComponent<ParticleSystem>(); } }
-		public Camera camera { get { return m_GameObject.GetComponent<Camera>(); } }
-		public AudioSource audio { get { return m_GameObject.GetComponent<AudioSource>(); } }
 	}
 
 	public class Behaviour : Component
@@ -111,78 +97,34 @@ namespace UnityEngine
 
 		public void StopCoroutine(string methodName)
 		{
-			Engine.StopCoroutines(this, methodName, null, false);
-		}
-
-		public void StopCoroutine(IEnumerator routine)
-		{
-			if (routine != null)
-			{
-				Engine.StopCoroutines(this, null, routine, false);
-			}
+			Engine.StopCoroutines(this, methodName, false);
 		}
 
 		public void StopAllCoroutines()
 		{
-			Engine.StopCoroutines(this, null, null, false);
-		}
-
-		// Calls the method (private too) after that many game seconds.
-		public void Invoke(string methodName, float time)
-		{
-			Coroutine co = Engine.StartCoroutine(this, InvokeLater(methodName, time), methodName);
-			co.isInvoke = true;
-		}
-
-		public void CancelInvoke()
-		{
-			Engine.CancelInvokes(this, null);
-		}
-
-		public void CancelInvoke(string methodName)
-		{
-			Engine.CancelInvokes(this, methodName);
-		}
-
-		IEnumerator InvokeLater(string methodName, float time)
-		{
-			yield return new WaitForSeconds(time);
-			MethodInfo m = Messages.Method(GetType(), methodName);
-			if (m == null)
-			{
-				Debug.LogError("Trying to Invoke method " + GetType().Name + "." + methodName + " couldn't be called.");
-			}
-			else
-			{
-				Engine.Call(this, m, Messages.Args(m, null));
-			}
+			Engine.StopCoroutines(this, null, false);
 		}
 	}
 
-	public class YieldInstruction
+	public sealed class Coroutine
 	{
-	}
-
-	public sealed class Coroutine : YieldInstruction
-	{
-		internal enum Wait { Frame, Seconds, EndOfFrame, Operation, Nested }
+		internal enum Wait { Frame, Seconds, EndOfFrame, Operation }
 
 		internal MonoBehaviour owner;
 		internal IEnumerator routine;
 		internal string name;
-		internal bool done, isInvoke;
+		internal bool done;
 		internal Wait kind;
 		internal int frame;
 		internal double until;
 		internal object waitOn;
-		internal Coroutine waiter;
 
 		internal Coroutine()
 		{
 		}
 	}
 
-	public sealed class WaitForSeconds : YieldInstruction
+	public sealed class WaitForSeconds
 	{
 		internal readonly float seconds;
 
@@ -192,13 +134,12 @@ namespace UnityEngine
 		}
 	}
 
-	public sealed class WaitForEndOfFrame : YieldInstruction
+	public sealed class WaitForEndOfFrame
 	{
 	}
 
-	public class AsyncOperation : YieldInstruction
+	public class AsyncOperation
 	{
 		public bool isDone { get; internal set; }
-		public float progress { get { return isDone ? 1f : 0f; } }
 	}
 }

@@ -35,8 +35,6 @@ namespace UnityEngine
 
 		public static bool QuitRequested { get; internal set; }
 
-		internal static bool Building { get { return building > 0; } }
-
 		// ---- host API ----
 
 		public static void BeginScene()
@@ -102,7 +100,7 @@ namespace UnityEngine
 		}
 
 		// One frame: input, clocks, scene loads, Start, fixed steps (FixedUpdate + physics), Start, Update,
-		// coroutines, LateUpdate, end-of-frame coroutines, destruction.
+		// coroutines, end-of-frame coroutines, destruction.
 		public static void Step()
 		{
 			Input.BeginFrame();
@@ -137,7 +135,7 @@ namespace UnityEngine
 				Time.inFixed = false;
 			}
 			StartPass();
-			UpdatePass(false);
+			UpdatePass();
 			int count = coroutines.Count;
 			for (int i = 0; i < count; i++)
 			{
@@ -147,7 +145,6 @@ namespace UnityEngine
 					Resume(co);
 				}
 			}
-			UpdatePass(true);
 			List<Coroutine> eof = coroutines.FindAll(c => !c.done && c.kind == Coroutine.Wait.EndOfFrame);
 			foreach (Coroutine co in eof)
 			{
@@ -229,13 +226,13 @@ namespace UnityEngine
 			}
 		}
 
-		static void UpdatePass(bool late)
+		static void UpdatePass()
 		{
 			int n = behaviours.Count;
 			for (int i = 0; i < n; i++)
 			{
 				MonoBehaviour b = behaviours[i];
-				MethodInfo m = late ? b.M.LateUpdate : b.M.Update;
+				MethodInfo m = b.M.Update;
 				if (m != null && b.started && Ready(b))
 				{
 					Call(b, m, null);
@@ -414,7 +411,7 @@ namespace UnityEngine
 		{
 			foreach (MonoBehaviour b in Collect(go, true))
 			{
-				StopCoroutines(b, null, null, true);
+				StopCoroutines(b, null, true);
 				Disable(b);
 			}
 		}
@@ -453,7 +450,7 @@ namespace UnityEngine
 				List<MonoBehaviour> list = Collect(go, false);
 				foreach (MonoBehaviour b in list)
 				{
-					StopCoroutines(b, null, null, true);
+					StopCoroutines(b, null, true);
 					Disable(b);
 				}
 				foreach (MonoBehaviour b in list)
@@ -485,7 +482,7 @@ namespace UnityEngine
 				MonoBehaviour b = comp as MonoBehaviour;
 				if (b != null)
 				{
-					StopCoroutines(b, null, null, true);
+					StopCoroutines(b, null, true);
 					Disable(b);
 					if (b.awoken && !b.destroyedSent)
 					{
@@ -536,23 +533,11 @@ namespace UnityEngine
 			return co;
 		}
 
-		internal static void StopCoroutines(MonoBehaviour b, string name, IEnumerator routine, bool all)
+		internal static void StopCoroutines(MonoBehaviour b, string name, bool all)
 		{
 			foreach (Coroutine co in coroutines)
 			{
-				if (!co.done && ReferenceEquals(co.owner, b) && (all || (!co.isInvoke && (name == null || co.name == name)
-					&& (routine == null || ReferenceEquals(co.routine, routine)))))
-				{
-					co.done = true;
-				}
-			}
-		}
-
-		internal static void CancelInvokes(MonoBehaviour b, string name)
-		{
-			foreach (Coroutine co in coroutines)
-			{
-				if (!co.done && co.isInvoke && ReferenceEquals(co.owner, b) && (name == null || co.name == name))
+				if (!co.done && ReferenceEquals(co.owner, b) && (all || name == null || co.name == name))
 				{
 					co.done = true;
 				}
@@ -574,8 +559,6 @@ namespace UnityEngine
 					return Time.s_Frame > co.frame && Time.s_Time >= co.until - 1e-5;
 				case Coroutine.Wait.Operation:
 					return ((AsyncOperation)co.waitOn).isDone;
-				case Coroutine.Wait.Nested:
-					return ((Coroutine)co.waitOn).done;
 			}
 			return false;
 		}
@@ -600,12 +583,6 @@ namespace UnityEngine
 			if (!more)
 			{
 				co.done = true;
-				Coroutine waiter = co.waiter;
-				co.waiter = null;
-				if (waiter != null && !waiter.done && ReferenceEquals(waiter.waitOn, co) && waiter.owner.gameObject.Live)
-				{
-					Resume(waiter);
-				}
 				return;
 			}
 			object y = co.routine.Current;
@@ -626,23 +603,13 @@ namespace UnityEngine
 				co.kind = Coroutine.Wait.Operation;
 				co.waitOn = y;
 			}
-			else if (y is Coroutine || y is IEnumerator)
-			{
-				Coroutine child = y as Coroutine ?? StartCoroutine(co.owner, (IEnumerator)y, null);
-				if (!child.done)
-				{
-					co.kind = Coroutine.Wait.Nested;
-					co.waitOn = child;
-					child.waiter = co;
-				}
-			}
 		}
 	}
 
 	// Message methods of one MonoBehaviour type, found once by reflection (public or private, declared or inherited).
 	internal sealed class Messages
 	{
-		internal MethodInfo Awake, OnEnable, Start, Update, FixedUpdate, LateUpdate, OnDisable, OnDestroy;
+		internal MethodInfo Awake, OnEnable, Start, Update, FixedUpdate, OnDisable, OnDestroy;
 
 		static readonly Dictionary<Type, Messages> cache = new Dictionary<Type, Messages>();
 		static readonly Dictionary<(Type, string), MethodInfo> byName = new Dictionary<(Type, string), MethodInfo>();
@@ -659,7 +626,6 @@ namespace UnityEngine
 				m.Start = Find(t, "Start", 0, false);
 				m.Update = Find(t, "Update", 0, false);
 				m.FixedUpdate = Find(t, "FixedUpdate", 0, false);
-				m.LateUpdate = Find(t, "LateUpdate", 0, false);
 				m.OnDisable = Find(t, "OnDisable", 0, false);
 				m.OnDestroy = Find(t, "OnDestroy", 0, false);
 				cache[t] = m;
@@ -667,7 +633,7 @@ namespace UnityEngine
 			return m;
 		}
 
-		// A method taking no argument or one (SendMessage, Invoke).
+		// A method taking no argument or one (SendMessage).
 		internal static MethodInfo Method(Type t, string name)
 		{
 			MethodInfo m;

@@ -15,10 +15,6 @@ namespace UnityEngine
 		internal bool m_Asset;
 		internal bool dying;
 
-		public GameObject() : this("New Game Object")
-		{
-		}
-
 		public GameObject(string name)
 		{
 			this.name = name;
@@ -31,7 +27,6 @@ namespace UnityEngine
 		public int layer { get; set; }
 		public string tag { get; set; } = "Untagged";
 		public Transform transform { get { return m_Transform; } }
-		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return m_Active; } }
 
 		public bool activeInHierarchy
@@ -63,11 +58,6 @@ namespace UnityEngine
 				}
 				return !destroyed;
 			}
-		}
-
-		public bool CompareTag(string tag)
-		{
-			return this.tag == tag;
 		}
 
 		public void SetActive(bool value)
@@ -167,41 +157,6 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 
-		public T GetComponentInChildren<T>()
-		{
-			T[] all = GetComponentsInChildren<T>(false);
-			return all.Length > 0 ? all[0] : default(T);
-		}
-
-		// This object and its descendants, depth first; inactive ones only when asked.
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
-		{
-			List<T> list = new List<T>();
-			if (includeInactive || activeInHierarchy)
-			{
-				Gather(m_Transform, includeInactive, list);
-			}
-			return list.ToArray();
-		}
-
-		static void Gather<T>(Transform t, bool includeInactive, List<T> list)
-		{
-			foreach (Component c in t.m_GameObject.components)
-			{
-				if (c is T)
-				{
-					list.Add((T)(object)c);
-				}
-			}
-			foreach (Transform child in t.children)
-			{
-				if (includeInactive || child.m_GameObject.m_Active)
-				{
-					Gather(child, includeInactive, list);
-				}
-			}
-		}
-
 		// Calls the method (no argument or one, private too) on every enabled MonoBehaviour here that has it.
 		public void SendMessage(string methodName)
 		{
@@ -238,23 +193,7 @@ namespace UnityEngine
 			return null;
 		}
 
-		public static GameObject FindWithTag(string tag)
-		{
-			foreach (GameObject go in Engine.objects)
-			{
-				if (go.tag == tag && go.Live)
-				{
-					return go;
-				}
-			}
-			return null;
-		}
-
 		public Collider collider { get { return GetComponent<Collider>(); } }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
-		public Animation animation { get { return GetComponent<Animation>(); } }
-		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
-		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 	}
 }

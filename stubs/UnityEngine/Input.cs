@@ -15,10 +15,8 @@ namespace UnityEngine
 
 		public static bool multiTouchEnabled { get; set; }
 		public static int touchCount { get { return 0; } }
-		public static Touch[] touches { get { return new Touch[0]; } }
 		// Where the last click was; it stays there afterwards.
 		public static Vector3 mousePosition { get; private set; }
-		public static bool anyKeyDown { get { return keys.Count > 0 || click; } }
 
 		public static Touch GetTouch(int index)
 		{
@@ -27,11 +25,7 @@ namespace UnityEngine
 
 		// A click is a press and a release within its one frame.
 		public static bool GetMouseButtonDown(int button) { return button == 0 && click; }
-		public static bool GetMouseButton(int button) { return button == 0 && click; }
-		public static bool GetMouseButtonUp(int button) { return button == 0 && click; }
 		public static bool GetKeyDown(KeyCode key) { return keys.Contains(key); }
-		public static bool GetKey(KeyCode key) { return keys.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return keys.Contains(key); }
 
 		internal static void BeginFrame()
 		{
@@ -64,34 +58,18 @@ namespace UnityEngine
 
 	public enum KeyCode
 	{
-		None = 0,
-		Backspace = 8,
-		Tab = 9,
-		Return = 13,
 		Escape = 27,
-		Space = 32,
-		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-		UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-		Menu = 319,
-		Mouse0 = 323, Mouse1, Mouse2
+		A = 97
 	}
 
 	public enum TouchPhase
 	{
-		Began,
-		Moved,
-		Stationary,
-		Ended,
-		Canceled
+		Began
 	}
 
 	public struct Touch
 	{
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
 		public TouchPhase phase { get; set; }
-		public int tapCount { get; set; }
 	}
 }

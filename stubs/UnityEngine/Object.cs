@@ -20,22 +20,12 @@ namespace UnityEngine
 			set { m_Name = value; }
 		}
 
-		public override string ToString()
-		{
-			return name + " (" + GetType().FullName + ")";
-		}
-
 		public override bool Equals(object o)
 		{
 			return ReferenceEquals(this, o) || (o == null && destroyed);
 		}
 
 		public override int GetHashCode()
-		{
-			return RuntimeHelpers.GetHashCode(this);
-		}
-
-		public int GetInstanceID()
 		{
 			return RuntimeHelpers.GetHashCode(this);
 		}
@@ -111,24 +101,14 @@ namespace UnityEngine
 			return found.ToArray();
 		}
 
-		public static Object Instantiate(Object original)
-		{
-			return Clone(original, false, Vector3.zero, Quaternion.identity);
-		}
-
-		public static T Instantiate<T>(T original) where T : Object
-		{
-			return (T)Clone(original, false, Vector3.zero, Quaternion.identity);
-		}
-
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
 		{
-			return Clone(original, true, position, rotation);
+			return Clone(original, position, rotation);
 		}
 
 		// ---- cloning ----
 
-		static Object Clone(Object original, bool place, Vector3 position, Quaternion rotation)
+		static Object Clone(Object original, Vector3 position, Quaternion rotation)
 		{
 			if (IsNull(original))
 			{
@@ -150,11 +130,8 @@ namespace UnityEngine
 				CopyFields(c, (Component)map[c], typeof(Component), map, 0);
 			}
 			root.name = source.name + "(Clone)";
-			if (place)
-			{
-				root.transform.m_LocalPosition = position;
-				root.transform.m_LocalRotation = rotation;
-			}
+			root.transform.m_LocalPosition = position;
+			root.transform.m_LocalRotation = rotation;
 			if (root.Live)
 			{
 				Engine.Activated(root);

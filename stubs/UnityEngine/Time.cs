@@ -13,10 +13,8 @@ namespace UnityEngine
 		// Inside FixedUpdate: the fixed clock and step.
 		public static float time { get { return (float)(inFixed ? s_FixedTime : s_Time); } }
 		public static float deltaTime { get { return inFixed ? fixedDeltaTime : s_Delta; } }
-		public static float fixedTime { get { return (float)s_FixedTime; } }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float timeSinceLevelLoad { get { return time; } }
-		public static float realtimeSinceStartup { get { return (float)s_Real; } }
 		public static float unscaledDeltaTime { get { return s_Unscaled; } }
 		public static int frameCount { get { return s_Frame; } }
 

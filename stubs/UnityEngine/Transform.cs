@@ -1,11 +1,10 @@
 // Stand-in for Unity's Transform (not Unity's code): a local position/rotation/scale under an optional parent;
 // world values are composed through the parents; re-parenting keeps the world pose by default.
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		internal Vector3 m_LocalPosition;
 		internal Quaternion m_LocalRotation = Quaternion.identity;
@@ -47,27 +46,11 @@ namespace UnityEngine
 			set { m_LocalRotation = m_Parent is null ? value : Quaternion.Inverse(m_Parent.rotation) * value; }
 		}
 
-		public Vector3 eulerAngles
-		{
-			get { return rotation.eulerAngles; }
-			set { rotation = Quaternion.Euler(value); }
-		}
-
-		public Vector3 localEulerAngles
-		{
-			get { return m_LocalRotation.eulerAngles; }
-			set { m_LocalRotation = Quaternion.Euler(value); }
-		}
-
 		// Product of the scales up the chain (rotation skew ignored).
 		public Vector3 lossyScale
 		{
 			get { return m_Parent is null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale); }
 		}
-
-		public Vector3 forward { get { return rotation * Vector3.forward; } }
-		public Vector3 right { get { return rotation * Vector3.right; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
 
 		public Transform parent
 		{
@@ -75,25 +58,7 @@ namespace UnityEngine
 			set { SetParent(value, true); }
 		}
 
-		public Transform root
-		{
-			get
-			{
-				Transform t = this;
-				while (t.m_Parent is not null)
-				{
-					t = t.m_Parent;
-				}
-				return t;
-			}
-		}
-
 		public int childCount { get { return children.Count; } }
-
-		public void SetParent(Transform newParent)
-		{
-			SetParent(newParent, true);
-		}
 
 		public void SetParent(Transform newParent, bool worldPositionStays)
 		{
@@ -189,74 +154,6 @@ namespace UnityEngine
 			Vector3 q = m_Parent is null ? p : m_Parent.InverseTransformPoint(p);
 			q = Quaternion.Inverse(m_LocalRotation) * (q - m_LocalPosition);
 			return new Vector3(Div(q.x, m_LocalScale.x), Div(q.y, m_LocalScale.y), Div(q.z, m_LocalScale.z));
-		}
-
-		public Vector3 TransformDirection(Vector3 d)
-		{
-			return rotation * d;
-		}
-
-		public Vector3 InverseTransformDirection(Vector3 d)
-		{
-			return Quaternion.Inverse(rotation) * d;
-		}
-
-		// Along the object's own axes.
-		public void Translate(Vector3 translation)
-		{
-			position += rotation * translation;
-		}
-
-		public void Translate(float x, float y, float z)
-		{
-			Translate(new Vector3(x, y, z));
-		}
-
-		// About the object's own axes.
-		public void Rotate(Vector3 eulerAngles)
-		{
-			m_LocalRotation = m_LocalRotation * Quaternion.Euler(eulerAngles);
-		}
-
-		public void Rotate(float x, float y, float z)
-		{
-			Rotate(new Vector3(x, y, z));
-		}
-
-		public void LookAt(Vector3 worldPosition)
-		{
-			LookAt(worldPosition, Vector3.up);
-		}
-
-		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
-		{
-			Vector3 d = worldPosition - position;
-			if (d.sqrMagnitude > 1e-12f)
-			{
-				rotation = Quaternion.LookRotation(d, worldUp);
-			}
-		}
-
-		public void LookAt(Transform target)
-		{
-			LookAt(target.position, Vector3.up);
-		}
-
-		public bool IsChildOf(Transform other)
-		{
-			for (Transform t = this; t is not null; t = t.m_Parent)
-			{
-				if (ReferenceEquals(t, other))
-				{
-					return true;
-				}
-			}
-			return false;
-		}
-
-		public IEnumerator GetEnumerator()
-		{
-			return children.ToArray().GetEnumerator();
 		}
 	}
 }
