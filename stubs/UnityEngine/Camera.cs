@@ -8,7 +8,6 @@ namespace UnityEngine
 		public float orthographicSize = 5f;
 		public float fieldOfView = 60f;
 		public float nearClipPlane = 0.3f;
-		public float farClipPlane = 1000f;
 
 		// First enabled camera tagged "MainCamera" on an active scene object.
 		public static Camera main
@@ -30,8 +29,6 @@ namespace UnityEngine
 		public static Camera mainCamera { get { return main; } }
 
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
-		public int pixelWidth { get { return Screen.width; } }
-		public int pixelHeight { get { return Screen.height; } }
 
 		// Half the view's height at depth z along forward.
 		float HalfHeight(float z)
@@ -59,11 +56,6 @@ namespace UnityEngine
 				return new Vector3(0.5f, 0.5f, z);
 			}
 			return new Vector3(Vector3.Dot(d, rot * Vector3.right) / (2f * h * aspect) + 0.5f, Vector3.Dot(d, rot * Vector3.up) / (2f * h) + 0.5f, z);
-		}
-
-		public Vector3 ScreenToWorldPoint(Vector3 s)
-		{
-			return ViewportToWorldPoint(ScreenToViewportPoint(s));
 		}
 
 		public Vector3 WorldToScreenPoint(Vector3 p)
@@ -99,7 +91,6 @@ namespace UnityEngine
 	{
 		public static int width = 480;
 		public static int height = 800;
-		public static float dpi = 160f;
 		public static int sleepTimeout = SleepTimeout.SystemSetting;
 	}
 

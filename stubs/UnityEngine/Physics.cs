@@ -72,7 +72,6 @@ namespace UnityEngine
 
 	public static class Physics
 	{
-		public const int DefaultRaycastLayers = ~4;
 		public const int AllLayers = -1;
 
 		// Overlapping pairs from the last Simulate, in the order they began.
@@ -148,27 +147,6 @@ namespace UnityEngine
 			return true;
 		}
 
-		public static bool Raycast(Ray ray, out RaycastHit hit)
-		{
-			return Raycast(ray, out hit, float.PositiveInfinity, AllLayers);
-		}
-
-		public static bool Raycast(Ray ray, out RaycastHit hit, float distance)
-		{
-			return Raycast(ray, out hit, distance, AllLayers);
-		}
-
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float distance = float.PositiveInfinity, int layerMask = AllLayers)
-		{
-			return Raycast(new Ray(origin, direction), out hit, distance, layerMask);
-		}
-
-		public static bool Raycast(Vector3 origin, Vector3 direction, float distance = float.PositiveInfinity, int layerMask = AllLayers)
-		{
-			RaycastHit hit;
-			return Raycast(new Ray(origin, direction), out hit, distance, layerMask);
-		}
-
 		// Nearest collider the ray enters within distance; a shape holding the origin is not hit (as in Unity).
 		public static bool Raycast(Ray ray, out RaycastHit hit, float distance, int layerMask)
 		{
@@ -178,46 +156,40 @@ namespace UnityEngine
 			foreach (Shape s in LiveShapes(layerMask))
 			{
 				float t;
-				Vector3 n;
-				if (s.sphere ? RaySphere(ray, s.c, s.r, out t, out n) : RayBox(ray, s.box, out t, out n))
+				if (s.sphere ? RaySphere(ray, s.c, s.r, out t) : RayBox(ray, s.box, out t))
 				{
 					if (t <= best)
 					{
 						best = t;
 						found = true;
 						hit.collider = s.col;
-						hit.distance = t;
 						hit.point = ray.GetPoint(t);
-						hit.normal = n;
 					}
 				}
 			}
 			return found;
 		}
 
-		static bool RaySphere(Ray ray, Vector3 c, float r, out float t, out Vector3 n)
+		static bool RaySphere(Ray ray, Vector3 c, float r, out float t)
 		{
 			Vector3 oc = ray.origin - c;
 			float b = Vector3.Dot(oc, ray.direction);
 			float q = oc.sqrMagnitude - r * r;
 			float disc = b * b - q;
 			t = -b - Mathf.Sqrt(Math.Max(disc, 0f));
-			n = Vector3.zero;
 			if (disc < 0f || q < 0f || t < 0f)
 			{
 				return false;
 			}
-			n = (ray.GetPoint(t) - c).normalized;
 			return true;
 		}
 
-		static bool RayBox(Ray ray, Bounds box, out float t, out Vector3 n)
+		static bool RayBox(Ray ray, Bounds box, out float t)
 		{
 			Vector3 lo = box.min, hi = box.max;
 			float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
 			int axis = -1;
 			t = 0f;
-			n = Vector3.zero;
 			for (int i = 0; i < 3; i++)
 			{
 				float o = ray.origin[i], d = ray.direction[i];
@@ -248,7 +220,6 @@ namespace UnityEngine
 				return false;
 			}
 			t = tmin;
-			n[axis] = ray.direction[axis] > 0f ? -1f : 1f;
 			return true;
 		}
 
