@@ -90,13 +90,6 @@ namespace UnityEngine
 			{
 				return m_Transform;
 			}
-			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-			{
-				if (r.requiredType != null && !r.requiredType.IsAbstract && GetComponent(r.requiredType) == null)
-				{
-					AddComponent(r.requiredType);
-				}
-			}
 			Component c = AddRaw(type);
 			MonoBehaviour b = c as MonoBehaviour;
 			if (b != null)

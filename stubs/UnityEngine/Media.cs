@@ -172,17 +172,6 @@ namespace UnityEngine
 	{
 	}
 
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-	public sealed class RequireComponent : Attribute
-	{
-		public Type requiredType;
-
-		public RequireComponent(Type type)
-		{
-			requiredType = type;
-		}
-	}
-
 	// No platform: achievements load empty at once.
 	public static class Social
 	{
