@@ -34,6 +34,23 @@ public sealed class GameSession
 		return output.ToString();
 	}
 
+	/// <summary>Runs the action and returns what the game logged meanwhile.</summary>
+	public static string Log(Action action)
+	{
+		TextWriter old = Console.Out;
+		StringWriter log = new StringWriter();
+		Console.SetOut(log);
+		try
+		{
+			action();
+		}
+		finally
+		{
+			Console.SetOut(old);
+		}
+		return log.ToString();
+	}
+
 	public string Look()
 	{
 		return Commands.Execute("look");

@@ -36,22 +36,6 @@ public class ProgressTests
 		Assert.True(buttons.activeSelf);
 	}
 
-	static string Log(Action action)
-	{
-		TextWriter old = Console.Out;
-		StringWriter log = new StringWriter();
-		Console.SetOut(log);
-		try
-		{
-			action();
-		}
-		finally
-		{
-			Console.SetOut(old);
-		}
-		return log.ToString();
-	}
-
 	[Fact]
 	public void Job10_PrizeIsDrawnStatsSavedAndEndShown()
 	{
@@ -126,7 +110,7 @@ public class ProgressTests
 		GameSession first = new GameSession();
 		first.ToGame();
 		ScoreManager.Instance.AddScore(22000);
-		string log = Log(() => BustToResults(first));
+		string log = GameSession.Log(() => BustToResults(first));
 		Assert.Contains("Report Achievement: ACHIEVEMENT_ID_singleScore1", log);
 		Assert.Contains("Report Leaderboard: singleScore", log);
 		Assert.DoesNotContain("[PlayGameServices] unlockAchievement", log);
@@ -205,13 +189,13 @@ public class ProgressTests
 		PlayerSaveData save = GameManager.Instance.SaveData;
 		save.AddStats(9999, 49, 4, 0, 3, 9, 3, 1, 10f);
 		save.Level = 4;
-		string below = Log(save.UpdateAllAchievements);
+		string below = GameSession.Log(save.UpdateAllAchievements);
 		Assert.DoesNotContain("Report Achievement", below);
 		Assert.Contains("Report Leaderboard: singleScore", below);
 
 		save.AddStats(10000, 50, 5, 1, 4, 1, 4, 1, 10f);
 		save.Level = 5;
-		string past = Log(save.UpdateAllAchievements);
+		string past = GameSession.Log(save.UpdateAllAchievements);
 		foreach (string key in new[] { "singleScore1", "singlePellet1", "singleEnemy1", "singleRooms1", "singleChaser1", "singleRoomEnemy1", "totalSwarm1", "totalLevel1" })
 		{
 			Assert.Contains("Report Achievement: ACHIEVEMENT_ID_" + key + "\n", past);

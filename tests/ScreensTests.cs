@@ -10,23 +10,6 @@ public class ScreensTests
 {
 	static UIManager UI { get { return UIManager.Instance; } }
 
-	/// <summary>Runs the action and returns what the game logged meanwhile.</summary>
-	static string Log(Action action)
-	{
-		TextWriter old = Console.Out;
-		StringWriter log = new StringWriter();
-		Console.SetOut(log);
-		try
-		{
-			action();
-		}
-		finally
-		{
-			Console.SetOut(old);
-		}
-		return log.ToString();
-	}
-
 	static string Popup()
 	{
 		return UI._pnlPopup.gameObject.activeSelf ? UI._pnlPopup.labelInfo.text : null;
@@ -86,7 +69,7 @@ public class ScreensTests
 
 		s.Run("press UIManager.OnButton_Tutorial", "wait 1");
 		Assert.True(UI._pnlTutorial.PanelActive);
-		string log = Log(() => s.Run("press PanelOptions.OnButton_Achievements", "wait 1"));
+		string log = GameSession.Log(() => s.Run("press PanelOptions.OnButton_Achievements", "wait 1"));
 		Assert.Contains("[PlayGameServices] authenticate", log);
 		Assert.Equal(Localization.Localize("PopupErrorGooglePlay"), Popup());
 		s.Run("press PanelPopup.OnButton_Close", "key escape");
@@ -135,7 +118,7 @@ public class ScreensTests
 	public void Job18_ServicesAndAudio()
 	{
 		GameSession s = null;
-		string log = Log(() =>
+		string log = GameSession.Log(() =>
 		{
 			s = new GameSession();
 			s.ToMenu();
@@ -227,7 +210,7 @@ public class ScreensTests
 		s.ToMenu();
 		for (int i = 1; i <= 5; i++)
 		{
-			string log = Log(() => PauseToMenu(s));
+			string log = GameSession.Log(() => PauseToMenu(s));
 			Assert.Contains("AdCount == " + i, log);
 			Assert.Equal(i == 5, log.Contains("Ad Colony Video Not Available"));
 		}
