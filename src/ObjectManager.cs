@@ -665,6 +665,7 @@ public class ObjectManager : MonoBehaviour
         {
             _cachedEnemies[a].UpdateRoom(roomTypeIndex, speedScale, zones[patterns[a]]);
         }
+        _cachedEnemyChaser.UpdateRoom();
 
         _numEnemies = 0;
         _numChasers = 0;

@@ -143,7 +143,7 @@ public class ScoreManager : MonoBehaviour
         // are cleared here and at each PREGAME.
         _score = 0;
         _multiplier = 1;
-        multiplierCount = 0;
+        _multiplierCount = 0;
         _retryCost = 1;
         _retryCount = 0;
 

@@ -162,7 +162,14 @@ public class PlayTests
 		Assert.True(r >= 750 && r % 750 == 0);
 		Assert.All(RoomManager.Instance.doors, d => Assert.True(d.collider.enabled));
 
-		string look = s.Run("door right", "wait 6", "look");
+		// A chaser still in the room left behind is cleared when the next room is entered.
+		s.Run("door right", "wait 0.5");
+		ObjectManager.Instance.SpawnEnemy(new Vector3(0, ObjectManager.HEIGHT_ENEMY, 0), true);
+		for (int k = 0; k < 100 && RoomManager.Instance.CurrentRoom.transform.position.x == 0; k++)
+			s.Run("wait 0.1");
+		Assert.DoesNotContain("enemy chaser", s.Look());
+
+		string look = s.Run("wait 6", "look");
 		Assert.Contains("room 2 FAST", look);
 		Assert.True(Flat(Seen(look), new Vector3(70, 0, 0)) < 1);
 		Assert.All(RoomManager.Instance.doors, d => Assert.False(d.collider.enabled));

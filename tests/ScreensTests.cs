@@ -15,6 +15,12 @@ public class ScreensTests
 		return UI._pnlPopup.gameObject.activeSelf ? UI._pnlPopup.labelInfo.text : null;
 	}
 
+	static void Pellets(int count)
+	{
+		for (int i = 0; i < count; i++)
+			Welderix.Util.MessageRouter.Instance.SendMessage(new ObjectManager.PelletCollectedMessage(Vector3.zero));
+	}
+
 	static void PauseToMenu(GameSession s)
 	{
 		s.Run("wait 1", "press PanelMenu.OnButton_Start");
@@ -43,12 +49,16 @@ public class ScreensTests
 		Assert.True(UI._pnlTutorial.PanelActive);
 		s.Run("press UIManager.OnButton_Resume");
 		s.WaitFor(State.GAME);
+		Pellets(5);
 		s.Run("wait 1", "key escape", "wait 1");
 		Assert.Equal(State.PAUSED, GameManager.State);
 
 		s.Run("press UIManager.OnButton_Restart");
 		Assert.Equal(State.PREGAME, GameManager.State);
 		s.WaitFor(State.GAME);
+		// The new game counts its own ten pellets to the multiplier bonus.
+		Pellets(9);
+		Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<Bonus>(), b => b.Alive);
 		s.Run("wait 1", "press UIManager.OnButton_Pause", "wait 1", "press UIManager.OnButton_Menu_Pause");
 		s.WaitFor(State.MENU);
 	}
