@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using State = GameManager.GameState;
@@ -20,7 +21,7 @@ public class DangerTests
 	{
 		GameSession s = new GameSession();
 		s.ToGame();
-		s.Run("tap 0 -10");
+		s.Run("tap 3 -8");
 		s.WaitFor(State.DEATH, 10);
 		return s;
 	}
@@ -35,9 +36,14 @@ public class DangerTests
 	{
 		GameSession s = new GameSession();
 		s.ToGame();
-		s.Run("tap 0 -10");
+		s.Run("tap 3 -8");
 		Until(() => s.Look().Contains("enemy Enemy_0 Chase"), 6, "the enemy from the spawner gives chase");
-		s.WaitFor(State.DEATH, 4);
+		// Out of its reach it gives up and walks again; back in reach it chases and attacks.
+		s.Run("tap 27 -20", "wait 2", "tap 27 35");
+		Until(() => s.Look().Contains("enemy Enemy_0 Walk"), 6, "the enemy gives up the chase");
+		string[] at = s.Look().Split('\n').First(l => l.StartsWith("enemy Enemy_0")).Split(' ');
+		s.Run("tap " + at[4] + " " + at[5]);
+		s.WaitFor(State.DEATH, 8);
 		Assert.Equal(Swarm.DEATH, SwarmManager.Instance.State);
 		Assert.Contains("enemy Enemy_0 Attack", s.Look());
 		Assert.False(ScoreManager.Instance.ChaserDeath);
@@ -148,8 +154,9 @@ public class DangerTests
 		Assert.Equal(points * 3, chaser ? c : e);
 		Assert.Equal(0, chaser ? e : c);
 		Bonus bonus = UnityEngine.Object.FindObjectsOfType<Bonus>()[0];
-		// The retry bonus lands by the globber, which picks it up: one hammer more.
+		// The retry bonus lands by the globber; walked off and back onto, it is picked up: one hammer more.
 		Assert.Equal(chaser, bonus.type == Bonus.BonusType.RETRY);
+		s.Run("tap " + at.x + " " + (at.z + 8), "wait 1", "tap " + at.x + " " + at.z, "wait 1");
 		Assert.Equal(chaser ? 4 : 3, GameManager.Instance.SaveData.Retries);
 	}
 

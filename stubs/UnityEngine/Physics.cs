@@ -8,8 +8,23 @@ namespace UnityEngine
 {
 	public class Collider : Component
 	{
-		public bool enabled = true;
+		bool _enabled = true;
 		public bool isTrigger;
+
+		// Enabling fires no enter for what the collider already overlaps: those pairs count as inside.
+		public bool enabled
+		{
+			get { return _enabled; }
+			set
+			{
+				bool was = _enabled;
+				_enabled = value;
+				if (value && !was)
+				{
+					Physics.AlreadyInside(this);
+				}
+			}
+		}
 
 		// World-space axis-aligned box around the shape.
 		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
@@ -112,17 +127,41 @@ namespace UnityEngine
 				{
 					continue;
 				}
-				Shape s = new Shape();
-				s.col = col;
-				s.sphere = col.IsSphere;
-				if (s.sphere)
-				{
-					col.GetSphere(out s.c, out s.r);
-				}
-				s.box = col.bounds;
-				list.Add(s);
+				list.Add(ShapeOf(col));
 			}
 			return list;
+		}
+
+		static Shape ShapeOf(Collider col)
+		{
+			Shape s = new Shape();
+			s.col = col;
+			s.sphere = col.IsSphere;
+			if (s.sphere)
+			{
+				col.GetSphere(out s.c, out s.r);
+			}
+			s.box = col.bounds;
+			return s;
+		}
+
+		// A collider just enabled: what it overlaps now joins the pairs without an enter.
+		internal static void AlreadyInside(Collider col)
+		{
+			if (!col.Live)
+			{
+				return;
+			}
+			Shape p = ShapeOf(col);
+			HashSet<Pair> known = new HashSet<Pair>(pairs, new PairComparer());
+			foreach (Shape q in LiveShapes(AllLayers))
+			{
+				Pair pr = new Pair { a = col, b = q.col };
+				if (!ReferenceEquals(col.gameObject, q.col.gameObject) && Overlap(p, q) && !known.Contains(pr))
+				{
+					pairs.Add(pr);
+				}
+			}
 		}
 
 		static bool Overlap(Shape p, Shape q)
