@@ -55,10 +55,6 @@ public static class IAP
 	#region Private Variables
 	private static bool _available = false;
 	private static Dictionary<string, Data> _products = new Dictionary<string, Data>();
-	/// <summary>
-	/// Bumped by every init and shutdown, so a billing answer for an older session is ignored.
-	/// </summary>
-	private static int _session = 0;
 	#endregion
 
 	// =============================================
@@ -74,7 +70,6 @@ public static class IAP
 	#region Public Functions
 	public static void InitIAP()
 	{
-		_session++;
 		_available = false;
 		_products.Clear();
 
@@ -84,8 +79,7 @@ public static class IAP
 			return;
 		}
 
-		int session = _session;
-		Billing.RequestProducts(expectedSKUs, delegate(List<Billing.Product> products) { OnProducts(session, products); });
+		Billing.RequestProducts(expectedSKUs, OnProducts);
 	}
 
 	public static void ReinitIAP()
@@ -95,7 +89,6 @@ public static class IAP
 
 	public static void ShutdownIAP()
 	{
-		_session++;
 		_available = false;
 		_products.Clear();
 	}
@@ -115,8 +108,7 @@ public static class IAP
 			return;
 		}
 
-		int session = _session;
-		Billing.Purchase(sku, delegate(string id, bool paid) { OnPurchase(session, id, paid); });
+		Billing.Purchase(sku, OnPurchase);
 	}
 	#endregion
 
@@ -124,13 +116,8 @@ public static class IAP
 	// Billing Answers
 	// =============================================
 	#region Billing Answers
-	private static void OnProducts(int session, List<Billing.Product> products)
+	private static void OnProducts(List<Billing.Product> products)
 	{
-		if (session != _session)
-		{
-			return;
-		}
-
 		_products.Clear();
 		foreach (Billing.Product p in products)
 		{
@@ -153,13 +140,8 @@ public static class IAP
 		}
 	}
 
-	private static void OnPurchase(int session, string sku, bool paid)
+	private static void OnPurchase(string sku, bool paid)
 	{
-		if (session != _session || GameManager.Instance == null)
-		{
-			return;
-		}
-
 		if (!paid)
 		{
 			Debug.Log("IAP: purchase refused: " + sku);

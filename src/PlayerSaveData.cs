@@ -149,7 +149,7 @@ public class PlayerSaveData
 		set
 		{
 			int oldIndex = ColorIndex(_level);
-			_level = Math.Max(START_LEVEL, value);
+			_level = value;
 			_newColor = ColorIndex(_level) != oldIndex;
 		}
 	}
@@ -157,7 +157,7 @@ public class PlayerSaveData
 	public int Experience
 	{
 		get { return _experience; }
-		set { _experience = Math.Max(0, value); }
+		set { _experience = value; }
 	}
 
 	public int ExperienceThreshold
@@ -207,7 +207,7 @@ public class PlayerSaveData
 	#region Public Functions
 	public double GetStat(int index)
 	{
-		return (index >= 0 && index < _stats.Length) ? _stats[index] : 0;
+		return _stats[index];
 	}
 
 	public void GetStat(StatType type, out string name, out string value)
@@ -311,13 +311,13 @@ public class PlayerSaveData
 
 			switch (key)
 			{
-			case "Level":		_level = Math.Max(START_LEVEL, (int)value); break;
+			case "Level":		_level = (int)value; break;
 			case "Experience":	_experience = (int)value; break;
 			case "Retries":		_retries = (int)value; break;
 			case "DisableAds":	_disableAds = value != 0; break;
 			default:
 				StatType stat;
-				if (Enum.TryParse(key, out stat) && (int)stat >= 0 && (int)stat < _stats.Length)
+				if (Enum.TryParse(key, out stat))
 				{
 					_stats[(int)stat] = value;
 				}
@@ -355,7 +355,7 @@ public class PlayerSaveData
 
 	private static int ColorIndex(int level)
 	{
-		return ((Math.Max(START_LEVEL, level) - START_LEVEL) / LEVELS_PER_COLOR) % LEVEL_COLORS.Length;
+		return ((level - START_LEVEL) / LEVELS_PER_COLOR) % LEVEL_COLORS.Length;
 	}
 
 	private void Best(StatType type, double value)

@@ -33,7 +33,6 @@ namespace Welderix.Util
 		private Dictionary<TState, FSMState<TOwner, TState>> _states = new Dictionary<TState, FSMState<TOwner, TState>>();
 		private TState _first;
 		private TState _current;
-		private TState _previous;
 		private bool _entered;
 		#endregion
 
@@ -55,7 +54,6 @@ namespace Welderix.Util
 		{
 			_first = first;
 			_current = first;
-			_previous = previous;
 		}
 
 		public void Enter()
@@ -86,7 +84,6 @@ namespace Welderix.Util
 				state.Exit();
 			}
 
-			_previous = _current;
 			_current = next;
 			_entered = true;
 

@@ -47,11 +47,6 @@ namespace Welderix.Util
 		#region Methods
 		public void SendMessage(Message message)
 		{
-			if (message == null)
-			{
-				return;
-			}
-
 			List<Action<Message>> list;
 			if (!_handlers.TryGetValue(message.GetType(), out list))
 			{
