@@ -116,8 +116,8 @@ public class Commands
 
 	/// <summary>
 	/// An NGUI button press: the public method on the active object named target, or else on the
-	/// first active behaviour whose type is named target; refused while the button is hidden or
-	/// its collider is off.
+	/// first active behaviour whose type is named target; refused unless a button calling it is
+	/// shown with its collider on.
 	/// </summary>
 	static string Press(string target, string method)
 	{
@@ -172,23 +172,29 @@ public class Commands
 		return b.GetType().GetMethod(name, BindingFlags.Public | BindingFlags.Instance, null, Type.EmptyTypes, null);
 	}
 
+	/// <summary>Null once one button calling the method is shown with its collider on.</summary>
 	static string ButtonRefusal(string key)
 	{
-		GameObject button;
-		if (UiScene.Buttons == null || !UiScene.Buttons.TryGetValue(key, out button))
+		List<GameObject> buttons;
+		if (UiScene.Buttons == null || !UiScene.Buttons.TryGetValue(key, out buttons))
 		{
 			return null;
 		}
-		if (button == null || !button.activeInHierarchy)
+		string refusal = "refused: button " + key + " is not shown";
+		foreach (GameObject button in buttons)
 		{
-			return "refused: button " + key + " is not shown";
+			if (button == null || !button.activeInHierarchy)
+			{
+				continue;
+			}
+			Collider collider = button.GetComponent<Collider>();
+			if (collider == null || collider.enabled)
+			{
+				return null;
+			}
+			refusal = "refused: button " + key + " is disabled";
 		}
-		Collider collider = button.GetComponent<Collider>();
-		if (collider != null && !collider.enabled)
-		{
-			return "refused: button " + key + " is disabled";
-		}
-		return null;
+		return refusal;
 	}
 
 	/// <summary>What the screen shows, one item a line (design.md's `look` format).</summary>
@@ -265,13 +271,32 @@ public class Commands
 
 		foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
 		{
-			// A label faded out (alpha 0) is not on screen.
-			if (label.gameObject.activeInHierarchy && label.alpha > 0f && !string.IsNullOrEmpty(label.text))
+			if (Shown(label) && !string.IsNullOrEmpty(label.text))
 			{
 				lines.Add("label " + PathOf(label.transform) + ": " + label.text.Replace("\n", "\\n"));
 			}
 		}
+		foreach (UISprite sprite in UnityEngine.Object.FindObjectsOfType<UISprite>())
+		{
+			if (Shown(sprite) && !string.IsNullOrEmpty(sprite.spriteName))
+			{
+				lines.Add("sprite " + PathOf(sprite.transform) + ": " + sprite.spriteName);
+			}
+		}
+		foreach (UISlider slider in UnityEngine.Object.FindObjectsOfType<UISlider>())
+		{
+			if (slider.gameObject.activeInHierarchy)
+			{
+				lines.Add("slider " + PathOf(slider.transform) + ": " + slider.value.ToString("0.00", CultureInfo.InvariantCulture));
+			}
+		}
 		return string.Join("\n", lines);
+	}
+
+	/// <summary>A widget is on screen while active in the hierarchy and not faded out (alpha 0).</summary>
+	static bool Shown(UIWidget widget)
+	{
+		return widget.gameObject.activeInHierarchy && widget.alpha > 0f;
 	}
 
 	static string Round(float v)

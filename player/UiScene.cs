@@ -12,11 +12,11 @@ public static class UiScene
 	const int LAYER_UI = 5;
 
 	/// <summary>
-	/// Button objects keyed "TypeName.MethodName" (or "ObjectName.MethodName" for the store items):
-	/// a press is refused while the object is inactive in the hierarchy or its collider is disabled.
-	/// Only buttons whose method is called from one place in the game are listed.
+	/// Button objects keyed "TypeName.MethodName" (or "ObjectName.MethodName" for the store items),
+	/// every button that calls the method: a press is refused unless one of them is active in the
+	/// hierarchy with its collider enabled.
 	/// </summary>
-	public static readonly Dictionary<string, GameObject> Buttons = new Dictionary<string, GameObject>();
+	public static readonly Dictionary<string, List<GameObject>> Buttons = new Dictionary<string, List<GameObject>>();
 
 	public static void Build()
 	{
@@ -89,7 +89,7 @@ public static class UiScene
 		Transform t = p.transform;
 		p.labelStats = Label("LabelStats", Button("ButtonStats", t, "UIManager.Stats", "PanelOptions.Stats_Press", "PanelOptions.Stats_Release").transform, "Stats");
 		p.labelTutorial = Label("LabelTutorial", Button("ButtonTutorial", t, "UIManager.Tutorial", "PanelOptions.Tutorial_Press", "PanelOptions.Tutorial_Release").transform, "Tutorial");
-		p.spriteBack = Sprite("SpriteBack", Button("ButtonBack", t, "PanelOptions.Back_Press", "PanelOptions.Back_Release").transform, "Back");
+		p.spriteBack = Sprite("SpriteBack", Button("ButtonBack", t, "UIManager.Menu", "PanelOptions.Back_Press", "PanelOptions.Back_Release").transform, "Back");
 		p.spriteSFX = Sprite("SpriteSFX", Button("ButtonSFX", t, "PanelOptions.ToggleSFX", "PanelOptions.ToggleSFX_Press", "PanelOptions.ToggleSFX_Release").transform, "SoundIcon");
 		p.spriteMusic = Sprite("SpriteMusic", Button("ButtonMusic", t, "PanelOptions.ToggleMusic", "PanelOptions.ToggleMusic_Press", "PanelOptions.ToggleMusic_Release").transform, "MusicIcon");
 		p.spriteLeaderboard = Sprite("SpriteLeaderboard", Button("ButtonLeaderboard", t, "PanelOptions.Rank", "PanelOptions.Rank_Press", "PanelOptions.Rank_Release").transform, "GooglePlay_02");
@@ -209,7 +209,7 @@ public static class UiScene
 		p.labelRooms = Label("LabelRooms", g, "");
 		p.spriteRanks = Sprite("SpriteRanks", g, "GooglePlay");
 		Button("ButtonReset", g, "UIManager.Reset", "PanelResults.Reset_Press", "PanelResults.Reset_Release");
-		Button("ButtonMenu", g, "PanelResults.Menu_Press", "PanelResults.Menu_Release");
+		Button("ButtonMenu", g, "UIManager.Menu", "PanelResults.Menu_Press", "PanelResults.Menu_Release");
 		return p;
 	}
 
@@ -223,7 +223,7 @@ public static class UiScene
 		p.labelLevel = Label("LabelLevel", p.staticObjects.transform, "");
 		p.staticMenuObjects = Obj("StaticMenuObjects", t, false);
 		p.labelRetries = Label("LabelRetries", p.staticMenuObjects.transform, "");
-		p.spriteMenu = Sprite("SpriteMenu", Button("ButtonMenu", p.staticMenuObjects.transform, "PanelStore.Menu_Press", "PanelStore.Menu_Release").transform, "Back");
+		p.spriteMenu = Sprite("SpriteMenu", Button("ButtonMenu", p.staticMenuObjects.transform, "UIManager.Menu", "PanelStore.Menu_Press", "PanelStore.Menu_Release").transform, "Back");
 
 		// The three hammer packs, given IAP data in SKU order by PanelStore.InitializeIAP
 		p.storeObjects = Obj("StoreObjects", t, false);
@@ -249,6 +249,7 @@ public static class UiScene
 		ItemStat row = Add<ItemStat>("00_Stat", p.statGrid);	// template row; Initialize clones it per stat
 		row.labelName = Label("LabelName", row.transform, "");
 		row.labelValue = Label("LabelValue", row.transform, "");
+		row.spriteBackground = Sprite("SpriteBackground", row.transform, "StatRow");
 		return p;
 	}
 
@@ -346,7 +347,7 @@ public static class UiScene
 	}
 
 	/// <summary>
-	/// An NGUI button object (BoxCollider) recorded in Buttons under each key, written
+	/// An NGUI button object (BoxCollider) recorded in Buttons under each method it calls, written
 	/// "Type.Method" without the "OnButton_" prefix.
 	/// </summary>
 	static GameObject Button(string name, Transform parent, params string[] keys)
@@ -354,7 +355,13 @@ public static class UiScene
 		GameObject go = Obj(name, parent);
 		go.AddComponent<BoxCollider>();
 		foreach (string key in keys)
-			Buttons[key.Insert(key.IndexOf('.') + 1, "OnButton_")] = go;
+		{
+			List<GameObject> list;
+			string k = key.Insert(key.IndexOf('.') + 1, "OnButton_");
+			if (!Buttons.TryGetValue(k, out list))
+				Buttons[k] = list = new List<GameObject>();
+			list.Add(go);
+		}
 		return go;
 	}
 

@@ -12,7 +12,7 @@ public class ItemStat : MonoBehaviour
 	public UILabel labelName;
 	public UILabel labelValue;
 	/// <summary>
-	/// Optional row background, shown only on alternate rows.
+	/// Row background, shown only on alternate rows.
 	/// </summary>
 	public UISprite spriteBackground;
 	#endregion
@@ -26,10 +26,7 @@ public class ItemStat : MonoBehaviour
 		labelName.text = statName;
 		labelValue.text = statValue;
 
-		if (spriteBackground != null)
-		{
-			spriteBackground.alpha = alternateRow ? 1f : 0f;
-		}
+		spriteBackground.alpha = alternateRow ? 1f : 0f;
 	}
 	#endregion
 }

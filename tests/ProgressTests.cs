@@ -80,6 +80,7 @@ public class ProgressTests
 		Assert.Contains("hammers " + (hammers + 1), look);
 		Assert.Contains("EndgameObjects/LabelPellets: " + pellets, look);
 		Assert.Contains("EndgameObjects/LabelRooms: " + rooms, look);
+		Assert.Matches(@"(?m)^slider UIManager/PanelResults/\S+: (0\.\d\d|1\.00)$", look);
 		// 22 experience: 10 leave level 1, the rest is kept (less the last frame's overshoot).
 		Assert.InRange(GameManager.Instance.SaveData.Experience, 11, 12);
 

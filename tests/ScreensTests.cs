@@ -34,6 +34,8 @@ public class ScreensTests
 	{
 		GameSession s = new GameSession();
 		s.ToGame();
+		Assert.Contains("refused: button UIManager.OnButton_Menu is not shown", s.Run("press UIManager.OnButton_Menu", "wait 1"));
+		Assert.Equal(State.GAME, GameManager.State);
 		s.Run("press UIManager.OnButton_Pause", "wait 1");
 		Assert.Equal(State.PAUSED, GameManager.State);
 

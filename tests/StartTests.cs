@@ -72,9 +72,11 @@ public class StartTests
 		s.Run("wait 0.5");
 		Assert.Contains("label UIManager/PanelTutorial/", s.Look());
 		Assert.Equal("Tutorial_01", Page());
+		Assert.Contains("sprite UIManager/PanelTutorial/SpriteTutorial: Tutorial_01", s.Look());
 		for (int page = 2; page <= 4; page++)
 		{
 			s.Run("press PanelTutorial.OnButton_Next");
+			Assert.Contains("sprite UIManager/PanelTutorial/SpriteTutorial: Tutorial_0" + page, s.Look());
 			Assert.Equal("Tutorial_0" + page, Page());
 		}
 		Assert.False(PlayerPrefs.HasKey("Tutorial"));
