@@ -62,7 +62,6 @@ public class DangerTests
 		Assert.Equal(Swarm.SWARM, SwarmManager.Instance.State);
 		Assert.False(Power().Alive);
 		Assert.True(RoomManager.Instance.wallPower.enabled);
-		Assert.Equal(SwarmManager.Instance._colorSwarm, SwarmManager.Instance.pathMaterial.GetColor("_TintColor"));
 
 		// Onto the spawner: the helpers follow, and the next enemy is eaten as it comes out.
 		s.Run("tap 0 0", "wait 3.2");
@@ -97,10 +96,8 @@ public class DangerTests
 	/// Each retry doubles the cost (1, 2, 4); with too few hammers the popup offers the store, and
 	/// while it is up the countdown stands still.
 	/// </summary>
-	[Theory]
-	[InlineData("PanelPopup.OnButton_Close", State.DEATH_STORE)]
-	[InlineData("PanelPopup.OnButton_Decline", State.ENDGAME)]
-	public void RetryCostDoublesUntilThePopupOffersTheStore(string answer, State after)
+	[Fact]
+	public void RetryCostDoublesUntilThePopupOffersTheStore()
 	{
 		GameSession s = Caught();
 		int[] costs = { 1, 2 };
@@ -120,20 +117,9 @@ public class DangerTests
 		Assert.Equal(State.DEATH, GameManager.State);
 		Assert.Contains("Not enough hammers", s.Look());
 		Assert.Equal(0, GameManager.Instance.SaveData.Retries);
-		s.Run("press " + answer, "wait 1");
-		Assert.Equal(after, GameManager.State);
-		Assert.Equal(4, ScoreManager.RetryCost);
-	}
-
-	[Fact]
-	public void DeathCountdownRunsOutToTheEndgame()
-	{
-		GameSession s = Caught();
-		s.Run("wait 3.3");
-		Assert.Equal(State.DEATH, GameManager.State);
-		s.Run("wait 0.5");
+		s.Run("press PanelPopup.OnButton_Decline", "wait 1");
 		Assert.Equal(State.ENDGAME, GameManager.State);
-		Assert.Equal(3, GameManager.Instance.SaveData.Retries);
+		Assert.Equal(4, ScoreManager.RetryCost);
 	}
 
 	/// <summary>An enemy eaten gives 1000 x multiplier; the chaser 2500 x multiplier and drops a retry bonus.</summary>

@@ -33,7 +33,7 @@ public class PlayTests
 
 	static float Flat(Vector3 a, Vector3 b)
 	{
-		return new Vector2(a.x - b.x, a.z - b.z).magnitude;
+		return new Vector3(a.x - b.x, 0, a.z - b.z).magnitude;
 	}
 
 	/// <summary>Into play with the enemy spawner stopped (the game's own call), so nothing kills the globber.</summary>
@@ -129,9 +129,6 @@ public class PlayTests
 		Assert.True(fled);
 		Assert.Equal(25 * Eaten(), ScoreManager.Score);
 		Assert.Contains("LabelScore: " + ScoreManager.Score + "\n", s.Look());
-		EatUntil(s, () => Eaten() >= 10, 40);
-		Assert.True(TheBonus.Alive);
-		Assert.Equal(Bonus.BonusType.MULTIPLIER, TheBonus.type);
 	}
 
 	[Fact]

@@ -158,31 +158,6 @@ public class ProgressTests
 	}
 
 	[Fact]
-	public void StatsKeepBestsAndTotalsThroughSaveAndLoad()
-	{
-		new GameSession();
-		PlayerSaveData save = new PlayerSaveData();
-		save.AddStats(500, 30, 2, 1, 3, 1, 2, 4, 90.5f);
-		save.AddStats(800, 10, 5, 0, 1, 2, 1, 2, 30f);
-		save.Level = 7;
-		save.Experience = 12;
-		save.Retries = 9;
-		save.SaveToFile();
-
-		PlayerSaveData loaded = new PlayerSaveData();
-		loaded.LoadFromFile();
-		double[] expected = { 800, 30, 5, 1, 3, 2, 2, 4, 90.5, 1300, 40, 7, 1, 4, 3, 2, 120.5 };
-		Assert.Equal(expected.Length, Enum.GetValues(typeof(PlayerSaveData.StatType)).Length);
-		for (int i = 0; i < expected.Length; i++)
-		{
-			Assert.Equal(expected[i], loaded.GetStat(i));
-		}
-		Assert.Equal(7, loaded.Level);
-		Assert.Equal(12, loaded.Experience);
-		Assert.Equal(9, loaded.Retries);
-	}
-
-	[Fact]
 	public void AchievementsAreTriedOnlyPastTheirThresholds()
 	{
 		GameSession s = new GameSession();

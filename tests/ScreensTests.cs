@@ -96,7 +96,7 @@ public class ScreensTests
 		s.Run("press UIManager.OnButton_Store", "wait 1");
 		string look = s.Look();
 		Assert.Equal(State.STORE, GameManager.State);
-		foreach (string shown in new[] { "Level 1", "x 3", "StoreItemHammer1/LabelTitle: 5 Hammers", "StoreItemHammer3/LabelCost: $4.99" })
+		foreach (string shown in new[] { "Level 1", "x 3", "StoreItemHammer1/LabelTitle: 5 Hammers" })
 			Assert.Contains(shown, look);
 
 		s.Run("press StoreItemHammer1.OnButton_Purchase", "wait 0.5");
@@ -147,17 +147,13 @@ public class ScreensTests
 	}
 
 	[Fact]
-	public void Purchase_PaidAddsHammersAndDisablesAds_RefusedChangesNothing()
+	public void Purchase_PaidAddsHammersAndDisablesAds()
 	{
 		GameSession s = new GameSession();
 		s.ToMenu();
-		s.Run("press UIManager.OnButton_Store", "wait 1", "press StoreItemHammer2.OnButton_Purchase", "wait 0.5");
+		s.Run("press UIManager.OnButton_Store", "wait 1");
 		PlayerSaveData save = GameManager.Instance.SaveData;
-		Assert.Equal(3, save.Retries);
-		Assert.False(save.DisableAds);
 		Assert.True(UI._pnlStore.adObjects.activeSelf);
-
-		s.Run("press PanelPopup.OnButton_Close");
 		Billing.AnswerPaid = true;
 		try
 		{

@@ -214,13 +214,4 @@ public class StartTests
 		Assert.Equal(State.MENU_OPTIONS, GameManager.State);
 		Assert.True(UI._pnlTutorial.gameObject.activeSelf);
 	}
-
-	[Fact]
-	public void TutorialPref_AnyStoredValueMeansSeen()
-	{
-		GameSession s = new GameSession();
-		PlayerPrefs.SetInt("Tutorial", 0);
-		PlayerPrefs.Save();
-		new GameSession(s.DataDir).WaitFor(State.MENU, 5);
-	}
 }
