@@ -229,9 +229,9 @@ public static class UiScene
 		p.storeObjects = Obj("StoreObjects", t, false);
 		p.storeItems = new StoreItem[]
 		{
-			Item("StoreItemHammer1", p.storeObjects.transform, PanelStore.ItemType.RETRIES_SMALL, "Hammers x5", ""),
-			Item("StoreItemHammer2", p.storeObjects.transform, PanelStore.ItemType.RETRIES_MEDIUM, "Hammers x15", ""),
-			Item("StoreItemHammer3", p.storeObjects.transform, PanelStore.ItemType.RETRIES_LARGE, "Hammers x40", ""),
+			Item("StoreItemHammer1", p.storeObjects.transform, PanelStore.ItemType.RETRIES_SMALL, "", ""),
+			Item("StoreItemHammer2", p.storeObjects.transform, PanelStore.ItemType.RETRIES_MEDIUM, "", ""),
+			Item("StoreItemHammer3", p.storeObjects.transform, PanelStore.ItemType.RETRIES_LARGE, "", ""),
 		};
 
 		// The video offer, shown with a tween while ads are on
