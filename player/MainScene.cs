@@ -114,7 +114,7 @@ public static class MainScene
 			effects.levelVFX[i].location = EffectIds[i];
 
 			GameObject prefab = Make("VFX_" + EffectIds[i], null, Vector3.zero);
-			Add<ParticleSystem>(prefab).playOnAwake = false;
+			Add<ParticleSystem>(prefab);
 			Engine.MakeAsset(prefab);
 			Engine.RegisterResource("Prefabs/VFX/" + EffectIds[i], prefab);
 		}
@@ -203,7 +203,6 @@ public static class MainScene
 		cam.tag = "MainCamera";
 		cam.transform.localRotation = Quaternion.Euler(90, 0, 0);
 		Camera camera = Add<Camera>(cam);
-		camera.orthographic = true;
 		// UIManager sets the same size and place for a 480x800 screen once the save is loaded.
 		camera.orthographicSize = 69f;
 
@@ -239,7 +238,6 @@ public static class MainScene
 
 			Renderer arrow = Art("Arrow_" + dir, t);
 			arrow.transform.localPosition = DoorPlaces[i] * 0.85f;
-			arrow.sharedMaterial = rooms.arrowMaterial;
 			arrow.enabled = false;
 			rooms.arrowObjects[i] = arrow;
 		}
@@ -374,16 +372,13 @@ public static class MainScene
 
 	static ParticleSystem Vfx(string name, Transform parent)
 	{
-		ParticleSystem vfx = Add<ParticleSystem>(Make(name, parent, Vector3.zero, parent.gameObject.layer));
-		vfx.playOnAwake = false;
-		return vfx;
+		return Add<ParticleSystem>(Make(name, parent, Vector3.zero, parent.gameObject.layer));
 	}
 
 	static SphereCollider Sphere(GameObject go, float radius)
 	{
 		SphereCollider sphere = Add<SphereCollider>(go);
 		sphere.radius = radius;
-		sphere.isTrigger = true;
 		return sphere;
 	}
 

@@ -31,7 +31,6 @@ public static class UiScene
 		Transform r = root.transform;
 
 		Camera cam = Add<Camera>("UICamera", r);
-		cam.orthographic = true;
 		cam.orthographicSize = 1f;
 
 		ui._pnlLoad = BuildLoad(r);

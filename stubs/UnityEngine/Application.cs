@@ -54,7 +54,7 @@ namespace UnityEngine
 		}
 	}
 
-	// Kept in <persistentDataPath>/prefs.txt, one "key<TAB>type<TAB>value" a line; every change is written.
+	// Kept in <persistentDataPath>/prefs.txt, one "key=value" a line; every change is written.
 	public static class PlayerPrefs
 	{
 		static Dictionary<string, string> values;
@@ -72,10 +72,10 @@ namespace UnityEngine
 					{
 						foreach (string line in File.ReadAllLines(FilePath))
 						{
-							string[] parts = line.Split('\t');
-							if (parts.Length == 3)
+							int eq = line.IndexOf('=');
+							if (eq > 0)
 							{
-								values[Unescape(parts[0])] = parts[1] + ":" + Unescape(parts[2]);
+								values[line.Substring(0, eq)] = line.Substring(eq + 1);
 							}
 						}
 					}
@@ -90,58 +90,27 @@ namespace UnityEngine
 		}
 
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static int GetInt(string key, int defaultValue = 0) { return Get(key, "i", defaultValue, s => int.Parse(s, CultureInfo.InvariantCulture)); }
-		public static void SetInt(string key, int value) { Set(key, "i", value.ToString(CultureInfo.InvariantCulture)); }
+
+		public static int GetInt(string key)
+		{
+			string v;
+			return Values.TryGetValue(key, out v) ? int.Parse(v, CultureInfo.InvariantCulture) : 0;
+		}
+
+		public static void SetInt(string key, int value)
+		{
+			Values[key] = value.ToString(CultureInfo.InvariantCulture);
+			Save();
+		}
 
 		public static void Save()
 		{
 			StringBuilder sb = new StringBuilder();
 			foreach (KeyValuePair<string, string> kv in Values)
 			{
-				int colon = kv.Value.IndexOf(':');
-				sb.Append(Escape(kv.Key)).Append('\t').Append(kv.Value.Substring(0, colon)).Append('\t').Append(Escape(kv.Value.Substring(colon + 1))).Append('\n');
+				sb.Append(kv.Key).Append('=').Append(kv.Value).Append('\n');
 			}
 			File.WriteAllText(FilePath, sb.ToString());
-		}
-
-		static T Get<T>(string key, string type, T defaultValue, Func<string, T> parse)
-		{
-			string v;
-			if (Values.TryGetValue(key, out v) && v.StartsWith(type + ":"))
-			{
-				return parse(v.Substring(2));
-			}
-			return defaultValue;
-		}
-
-		static void Set(string key, string type, string value)
-		{
-			Values[key] = type + ":" + value;
-			Save();
-		}
-
-		static string Escape(string s)
-		{
-			return s.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\n", "\\n").Replace("\r", "\\r");
-		}
-
-		static string Unescape(string s)
-		{
-			StringBuilder sb = new StringBuilder();
-			for (int i = 0; i < s.Length; i++)
-			{
-				char c = s[i];
-				if (c == '\\' && i + 1 < s.Length)
-				{
-					char n = s[++i];
-					sb.Append(n == 't' ? '\t' : n == 'n' ? '\n' : n == 'r' ? '\r' : n);
-				}
-				else
-				{
-					sb.Append(c);
-				}
-			}
-			return sb.ToString();
 		}
 	}
 

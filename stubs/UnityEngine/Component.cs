@@ -30,32 +30,13 @@ namespace UnityEngine
 
 	public class Behaviour : Component
 	{
-		[SerializeField] bool m_Enabled = true;
-
-		// Switching it on a live, awoken MonoBehaviour sends OnEnable / OnDisable.
-		public bool enabled
-		{
-			get { return m_Enabled; }
-			set
-			{
-				if (m_Enabled == value)
-				{
-					return;
-				}
-				m_Enabled = value;
-				MonoBehaviour b = this as MonoBehaviour;
-				if (b is not null)
-				{
-					Engine.EnabledChanged(b);
-				}
-			}
-		}
+		public bool enabled = true;
 	}
 
 	public class MonoBehaviour : Behaviour
 	{
 		Messages messages;
-		internal bool awoken, started, enableSent, destroyedSent;
+		internal bool awoken, started, destroyedSent;
 
 		internal Messages M { get { return messages ?? (messages = Messages.For(GetType())); } }
 

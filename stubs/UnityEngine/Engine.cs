@@ -313,7 +313,7 @@ namespace UnityEngine
 			}
 		}
 
-		// Awake once, then OnEnable if enabled and still live.
+		// Awake once.
 		static void Awaken(MonoBehaviour b)
 		{
 			if (!b.awoken)
@@ -322,26 +322,6 @@ namespace UnityEngine
 				if (b.M.Awake != null)
 				{
 					Call(b, b.M.Awake, null);
-				}
-			}
-			if (!b.destroyed && !b.enableSent && b.enabled && b.gameObject.Live)
-			{
-				b.enableSent = true;
-				if (b.M.OnEnable != null)
-				{
-					Call(b, b.M.OnEnable, null);
-				}
-			}
-		}
-
-		static void Disable(MonoBehaviour b)
-		{
-			if (b.enableSent)
-			{
-				b.enableSent = false;
-				if (b.M.OnDisable != null)
-				{
-					Call(b, b.M.OnDisable, null);
 				}
 			}
 		}
@@ -386,7 +366,7 @@ namespace UnityEngine
 			}
 		}
 
-		// go has just become live (or is a fresh clone): Awake/OnEnable for its live behaviours.
+		// go has just become live (or is a fresh clone): Awake for its live behaviours.
 		internal static void Activated(GameObject go)
 		{
 			foreach (MonoBehaviour b in Collect(go, true))
@@ -406,29 +386,12 @@ namespace UnityEngine
 			}
 		}
 
-		// go has just stopped being live: coroutines stop, OnDisable.
+		// go has just stopped being live: its coroutines stop.
 		internal static void Deactivated(GameObject go)
 		{
 			foreach (MonoBehaviour b in Collect(go, true))
 			{
 				StopCoroutines(b, null, true);
-				Disable(b);
-			}
-		}
-
-		internal static void EnabledChanged(MonoBehaviour b)
-		{
-			if (!b.awoken || b.destroyed || !b.gameObject.Live)
-			{
-				return;
-			}
-			if (b.enabled)
-			{
-				Awaken(b);
-			}
-			else
-			{
-				Disable(b);
 			}
 		}
 
@@ -451,7 +414,6 @@ namespace UnityEngine
 				foreach (MonoBehaviour b in list)
 				{
 					StopCoroutines(b, null, true);
-					Disable(b);
 				}
 				foreach (MonoBehaviour b in list)
 				{
@@ -483,7 +445,6 @@ namespace UnityEngine
 				if (b != null)
 				{
 					StopCoroutines(b, null, true);
-					Disable(b);
 					if (b.awoken && !b.destroyedSent)
 					{
 						b.destroyedSent = true;
@@ -609,7 +570,7 @@ namespace UnityEngine
 	// Message methods of one MonoBehaviour type, found once by reflection (public or private, declared or inherited).
 	internal sealed class Messages
 	{
-		internal MethodInfo Awake, OnEnable, Start, Update, FixedUpdate, OnDisable, OnDestroy;
+		internal MethodInfo Awake, Start, Update, FixedUpdate, OnDestroy;
 
 		static readonly Dictionary<Type, Messages> cache = new Dictionary<Type, Messages>();
 		static readonly Dictionary<(Type, string), MethodInfo> byName = new Dictionary<(Type, string), MethodInfo>();
@@ -622,11 +583,9 @@ namespace UnityEngine
 			{
 				m = new Messages();
 				m.Awake = Find(t, "Awake", 0, false);
-				m.OnEnable = Find(t, "OnEnable", 0, false);
 				m.Start = Find(t, "Start", 0, false);
 				m.Update = Find(t, "Update", 0, false);
 				m.FixedUpdate = Find(t, "FixedUpdate", 0, false);
-				m.OnDisable = Find(t, "OnDisable", 0, false);
 				m.OnDestroy = Find(t, "OnDestroy", 0, false);
 				cache[t] = m;
 			}

@@ -1,5 +1,5 @@
 // Stand-in for Unity's GameObject (not Unity's code): a named, tagged, layered holder of components with its
-// Transform, activation (Awake on first activation, OnEnable/OnDisable), lookups and SendMessage.
+// Transform, activation (Awake on first activation), lookups and SendMessage.
 using System;
 using System.Collections.Generic;
 using System.Reflection;

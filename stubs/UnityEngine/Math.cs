@@ -335,16 +335,10 @@ namespace UnityEngine
 	public static class Random
 	{
 		static System.Random rng = new System.Random();
-		static int currentSeed;
 
 		public static int seed
 		{
-			get { return currentSeed; }
-			set
-			{
-				currentSeed = value;
-				rng = new System.Random(value);
-			}
+			set { rng = new System.Random(value); }
 		}
 
 		// Max exclusive; an empty or reversed range gives min.

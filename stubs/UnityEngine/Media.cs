@@ -11,13 +11,6 @@ namespace UnityEngine
 		public bool enabled = true;
 		public bool castShadows = true;
 		public bool receiveShadows = true;
-		[SerializeField] Material shared;
-
-		public Material sharedMaterial
-		{
-			get { return shared; }
-			set { shared = value; }
-		}
 	}
 
 	public class MeshRenderer : Renderer
@@ -41,7 +34,6 @@ namespace UnityEngine
 
 	public class ParticleSystem : Component
 	{
-		public bool playOnAwake = true;
 		public Color startColor = Color.white;
 
 		public void Play() { }
@@ -62,7 +54,7 @@ namespace UnityEngine
 		public float length = 1f;
 	}
 
-	// States are made on demand by name; Play and Stop rewind them.
+	// States are made on demand by name.
 	public class Animation : Behaviour
 	{
 		Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
@@ -79,29 +71,6 @@ namespace UnityEngine
 				}
 				return s;
 			}
-		}
-
-		public bool Play(string name) { return Play(name, PlayMode.StopSameLayer); }
-
-		public bool Play(string name, PlayMode mode)
-		{
-			Stop();
-			AnimationState s = this[name];
-			s.time = 0f;
-			return true;
-		}
-
-		public void Stop()
-		{
-			foreach (AnimationState s in states.Values)
-			{
-				Stop(s);
-			}
-		}
-
-		static void Stop(AnimationState s)
-		{
-			s.time = 0f;
 		}
 	}
 
@@ -164,11 +133,6 @@ namespace UnityEngine
 
 	[AttributeUsage(AttributeTargets.Field)]
 	public sealed class HideInInspector : Attribute
-	{
-	}
-
-	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class SerializeField : Attribute
 	{
 	}
 

@@ -1,6 +1,6 @@
 // Stand-in for Unity's Object (not Unity's code): a name, "fake null" once destroyed, Destroy at the end of the
 // frame, FindObjectsOfType over active scene objects, and Instantiate as a deep clone of a GameObject hierarchy
-// copying serialized fields (public or [SerializeField]) with references into the hierarchy pointed at the clones.
+// copying serialized (public) fields with references into the hierarchy pointed at the clones.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -175,7 +175,7 @@ namespace UnityEngine
 #pragma warning disable SYSLIB0050 // the serializable / not-serialized marks are what Unity's serializer reads
 		static readonly Dictionary<Type, FieldInfo[]> serialized = new Dictionary<Type, FieldInfo[]>();
 
-		// Instance fields Unity would serialize: public or [SerializeField], not [NonSerialized], not readonly,
+		// Instance fields Unity would serialize: public, not [NonSerialized], not readonly,
 		// of a serializable type; declared on type and its bases up to (not including) stop.
 		static FieldInfo[] SerializedFields(Type type, Type stop)
 		{
@@ -187,9 +187,9 @@ namespace UnityEngine
 			List<FieldInfo> list = new List<FieldInfo>();
 			for (Type t = type; t != null && t != stop && t != typeof(object); t = t.BaseType)
 			{
-				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
 				{
-					if ((f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && !f.IsNotSerialized && !f.IsInitOnly && Serializable(f.FieldType))
+					if (!f.IsNotSerialized && !f.IsInitOnly && Serializable(f.FieldType))
 					{
 						list.Add(f);
 					}

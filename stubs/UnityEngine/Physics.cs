@@ -9,7 +9,6 @@ namespace UnityEngine
 	public class Collider : Component
 	{
 		bool _enabled = true;
-		public bool isTrigger;
 
 		// Enabling fires no enter for what the collider already overlaps: those pairs count as inside.
 		public bool enabled
@@ -44,7 +43,6 @@ namespace UnityEngine
 
 	public class SphereCollider : Collider
 	{
-		public Vector3 center;
 		public float radius = 0.5f;
 
 		internal override bool IsSphere { get { return true; } }
@@ -52,7 +50,7 @@ namespace UnityEngine
 		internal override void GetSphere(out Vector3 c, out float r)
 		{
 			Vector3 s = transform.lossyScale;
-			c = transform.TransformPoint(center);
+			c = transform.position;
 			r = radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y), Mathf.Abs(s.z));
 		}
 
@@ -70,17 +68,16 @@ namespace UnityEngine
 
 	public class BoxCollider : Collider
 	{
-		public Vector3 center;
 		public Vector3 size = Vector3.one;
 
-		// Rotation only moves the centre; the box stays axis-aligned.
+		// Rotation is ignored: the box stays axis-aligned.
 		public override Bounds bounds
 		{
 			get
 			{
 				Vector3 s = transform.lossyScale;
 				Vector3 abs = new Vector3(Mathf.Abs(s.x), Mathf.Abs(s.y), Mathf.Abs(s.z));
-				return new Bounds(transform.TransformPoint(center), Vector3.Scale(size, abs));
+				return new Bounds(transform.position, Vector3.Scale(size, abs));
 			}
 		}
 	}
@@ -285,38 +282,21 @@ namespace UnityEngine
 		internal static void Simulate()
 		{
 			List<Shape> shapes = LiveShapes(AllLayers);
-			// Sweep along x over the boxes sorted by their lower x.
-			int[] order = new int[shapes.Count];
-			float[] minX = new float[shapes.Count];
-			for (int i = 0; i < order.Length; i++)
-			{
-				order[i] = i;
-				minX[i] = shapes[i].box.min.x;
-			}
-			Array.Sort((float[])minX.Clone(), order);
-			List<(int, int)> found = new List<(int, int)>();
-			for (int i = 0; i < order.Length; i++)
-			{
-				Shape p = shapes[order[i]];
-				float maxX = p.box.max.x;
-				for (int j = i + 1; j < order.Length && minX[order[j]] <= maxX; j++)
-				{
-					Shape q = shapes[order[j]];
-					if (!ReferenceEquals(p.col.gameObject, q.col.gameObject) && Overlap(p, q))
-					{
-						found.Add((Math.Min(order[i], order[j]), Math.Max(order[i], order[j])));
-					}
-				}
-			}
 			// Creation order, so the messages do not depend on where things stand.
-			found.Sort();
 			HashSet<Pair> now = new HashSet<Pair>(new PairComparer());
 			List<Pair> current = new List<Pair>();
-			foreach ((int, int) f in found)
+			for (int i = 0; i < shapes.Count; i++)
 			{
-				Pair pr = new Pair { a = shapes[f.Item1].col, b = shapes[f.Item2].col };
-				now.Add(pr);
-				current.Add(pr);
+				for (int j = i + 1; j < shapes.Count; j++)
+				{
+					Shape p = shapes[i], q = shapes[j];
+					if (!ReferenceEquals(p.col.gameObject, q.col.gameObject) && Overlap(p, q))
+					{
+						Pair pr = new Pair { a = p.col, b = q.col };
+						now.Add(pr);
+						current.Add(pr);
+					}
+				}
 			}
 			HashSet<Pair> before = new HashSet<Pair>(pairs, new PairComparer());
 			List<Pair> kept = new List<Pair>();

@@ -114,33 +114,17 @@ namespace UnityEngine
 			return children[index];
 		}
 
-		// A direct child by name, or a path "a/b" down through children.
-		public Transform Find(string name)
-		{
-			Transform t = this;
-			foreach (string part in name.Split('/'))
-			{
-				Transform next = null;
-				foreach (Transform c in t.children)
-				{
-					if (c.name == part)
-					{
-						next = c;
-						break;
-					}
-				}
-				if (next is null)
-				{
-					return null;
-				}
-				t = next;
-			}
-			return t;
-		}
-
+		// A direct child by name.
 		public Transform FindChild(string name)
 		{
-			return Find(name);
+			foreach (Transform c in children)
+			{
+				if (c.name == name)
+				{
+					return c;
+				}
+			}
+			return null;
 		}
 
 		public Vector3 TransformPoint(Vector3 p)

@@ -10,7 +10,7 @@ public class Seeker : MonoBehaviour
 
 	/// <summary>
 	/// Computes p now and calls back from a later frame's Update. A newer
-	/// request replaces one not yet delivered; deactivating or destroying the object drops it.
+	/// request replaces one not yet delivered.
 	/// </summary>
 	public Path StartPath(Path p, OnPathDelegate callback, int graphMask = -1)
 	{
@@ -35,18 +35,6 @@ public class Seeker : MonoBehaviour
 		{
 			callback(p);
 		}
-	}
-
-	void OnEnable()
-	{
-		mPending = null;
-		mCallback = null;
-	}
-
-	void OnDisable()
-	{
-		mPending = null;
-		mCallback = null;
 	}
 }
 

@@ -98,7 +98,6 @@ namespace SmoothMoves
 		{
 			mCurrent = null;
 			mQueue.Clear();
-			animation.Stop();
 		}
 
 		public void SetBoneColor(string bone, Color color)
@@ -125,7 +124,6 @@ namespace SmoothMoves
 		{
 			mCurrent = clip;
 			mElapsed = 0f;
-			animation.Play(clip);
 		}
 
 		void Update()
