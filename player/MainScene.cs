@@ -355,7 +355,7 @@ public static class MainScene
 	}
 
 	/// <summary>A child holding SmoothMoves art: BoneAnimation with its Animation and renderer.</summary>
-	static BoneAnimation Bones(string name, Transform parent, Vector3 localPosition)
+	internal static BoneAnimation Bones(string name, Transform parent, Vector3 localPosition)
 	{
 		GameObject go = Make(name, parent, localPosition, parent != null ? parent.gameObject.layer : 0);
 		Add<Animation>(go);

@@ -376,9 +376,7 @@ public static class UiScene
 	/// <summary>A SmoothMoves animation with its mesh renderer (blank art).</summary>
 	static BoneAnimation Anim(string name, Transform parent)
 	{
-		BoneAnimation a = Add<BoneAnimation>(name, parent);
-		if (a.mRenderer == null) a.mRenderer = a.gameObject.AddComponent<MeshRenderer>();
-		return a;
+		return MainScene.Bones(name, parent, Vector3.zero);
 	}
 
 	/// <summary>A fade-in on go (its UIPanel or widget) that waits for Play(true/false).</summary>

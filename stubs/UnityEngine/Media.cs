@@ -19,8 +19,6 @@ namespace UnityEngine
 
 	public class Material : Object
 	{
-		Dictionary<string, Color> colors = new Dictionary<string, Color>();
-
 		public Vector2 mainTextureOffset;
 
 		public Material(string name)
@@ -28,8 +26,7 @@ namespace UnityEngine
 			this.name = name;
 		}
 
-		public void SetColor(string property, Color c) { colors[property] = c; }
-		public Color GetColor(string property) { Color c; return colors.TryGetValue(property, out c) ? c : Color.white; }
+		public void SetColor(string property, Color c) { }
 	}
 
 	public class ParticleSystem : Component

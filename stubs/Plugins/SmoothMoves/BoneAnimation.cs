@@ -29,33 +29,6 @@ namespace SmoothMoves
 		readonly Dictionary<string, Color> mBoneColors = new Dictionary<string, Color>();
 		Color mMeshColor = Color.white;
 
-		/// <summary>The Animation on this object, added when missing (callers read it before this Awake may have run).</summary>
-		public new Animation animation
-		{
-			get
-			{
-				Animation a = GetComponent<Animation>();
-				if (a == null)
-				{
-					a = gameObject.AddComponent<Animation>();
-				}
-				return a;
-			}
-		}
-
-		void Awake()
-		{
-			if (mRenderer == null)
-			{
-				mRenderer = GetComponent<Renderer>();
-				if (mRenderer == null)
-				{
-					mRenderer = gameObject.AddComponent<MeshRenderer>();
-				}
-			}
-			Animation a = animation;
-		}
-
 		public AnimationStateSM this[string clip]
 		{
 			get
