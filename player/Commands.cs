@@ -57,10 +57,6 @@ public class Commands
 				{
 					return "refused: door up|left|down|right";
 				}
-				if (RoomManager.Instance == null)
-				{
-					return "refused: no RoomManager";
-				}
 				return Tap(RoomManager.Instance.doors[dir].transform.position);
 			case "key":
 				if (w.Length < 2 || (w[1] != "escape" && w[1] != "a"))
@@ -104,12 +100,7 @@ public class Commands
 	/// <summary>A click at the screen point of a world point; the game's own raycast decides what it hits.</summary>
 	static string Tap(Vector3 world)
 	{
-		Camera camera = Camera.main;
-		if (camera == null)
-		{
-			return "refused: no main camera";
-		}
-		Engine.Click(camera.WorldToScreenPoint(world));
+		Engine.Click(Camera.main.WorldToScreenPoint(world));
 		Engine.Step();
 		return null;
 	}
@@ -204,20 +195,19 @@ public class Commands
 		lines.Add("state " + GameManager.State);
 		lines.Add("score " + ScoreManager.Score);
 		lines.Add("multiplier " + ScoreManager.Multiplier);
-		GameManager game = GameManager.Instance;
-		lines.Add("hammers " + (game != null && game.SaveData != null ? game.SaveData.Retries : 0));
+		PlayerSaveData save = GameManager.Instance.SaveData;
+		lines.Add("hammers " + (save != null ? save.Retries : 0));
 
-		SwarmManager swarm = SwarmManager.Instance;
 		Vector3 at = Vector3.zero;
 		SwarmBase[] bodies = UnityEngine.Object.FindObjectsOfType<SwarmBase>();
 		if (bodies.Length > 0)
 		{
 			at = bodies[0].transform.position;
 		}
-		lines.Add("swarm " + (swarm != null ? swarm.State : SwarmManager.SwarmState.NULL) + " at " + Round(at.x) + " " + Round(at.z));
+		lines.Add("swarm " + SwarmManager.Instance.State + " at " + Round(at.x) + " " + Round(at.z));
 
-		Room room = RoomManager.Instance != null ? RoomManager.Instance.CurrentRoom : null;
-		lines.Add(room != null ? "room " + RoomNumber(room.name) + " " + room.roomType : "room none");
+		Room room = RoomManager.Instance.CurrentRoom;
+		lines.Add(room != null ? "room " + int.Parse(room.name.Substring(room.name.Length - 2)) + " " + room.roomType : "room none");
 
 		int pellets = 0;
 		foreach (Pellet p in UnityEngine.Object.FindObjectsOfType<Pellet>())
@@ -303,16 +293,6 @@ public class Commands
 	{
 		float r = (float)Math.Round(v, 1, MidpointRounding.AwayFromZero);
 		return (r == 0f ? 0f : r).ToString("0.0", CultureInfo.InvariantCulture);
-	}
-
-	static string RoomNumber(string name)
-	{
-		int i = name.Length;
-		while (i > 0 && char.IsDigit(name[i - 1]))
-		{
-			i--;
-		}
-		return i < name.Length ? int.Parse(name.Substring(i)).ToString() : name;
 	}
 
 	static string PathOf(Transform t)

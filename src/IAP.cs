@@ -96,7 +96,7 @@ public static class IAP
 	public static Data GetIAPDataForID(string sku)
 	{
 		Data data;
-		return (sku != null && _products.TryGetValue(sku, out data)) ? data : null;
+		return _products.TryGetValue(sku, out data) ? data : null;
 	}
 
 	public static void PurchaseIAP(string sku)
@@ -122,11 +122,6 @@ public static class IAP
 		foreach (Billing.Product p in products)
 		{
 			int index = Array.IndexOf(expectedSKUs, p.Id);
-			if (index < 0)
-			{
-				continue;
-			}
-
 			Data data = new Data();
 			data.Description = PACK_HAMMERS[index] + " Hammers";
 			data.CallToAction = p.Price;

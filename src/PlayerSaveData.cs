@@ -261,28 +261,18 @@ public class PlayerSaveData
 	/// </summary>
 	public void UpdateAllAchievements()
 	{
-		foreach (string key in AchievementManager.achievementLookup.Keys)
+		foreach (KeyValuePair<string, double[]> rule in ACHIEVEMENT_THRESHOLDS)
 		{
-			double[] rule;
-			if (!ACHIEVEMENT_THRESHOLDS.TryGetValue(key, out rule))
+			double value = ((int)rule.Value[0] == LEVEL) ? _level : GetStat((int)rule.Value[0]);
+			if (value >= rule.Value[1])
 			{
-				continue;
-			}
-
-			double value = ((int)rule[0] == LEVEL) ? _level : GetStat((int)rule[0]);
-			if (value >= rule[1])
-			{
-				AchievementManager.UpdateAchievementProgress(key, 100f, false);
+				AchievementManager.UpdateAchievementProgress(rule.Key, 100f, false);
 			}
 		}
 
-		foreach (string key in AchievementManager.leaderboardLookup.Keys)
+		foreach (KeyValuePair<string, StatType> board in LEADERBOARD_STATS)
 		{
-			StatType stat;
-			if (LEADERBOARD_STATS.TryGetValue(key, out stat))
-			{
-				AchievementManager.ReportLeaderboardScore(key, (int)GetStat((int)stat));
-			}
+			AchievementManager.ReportLeaderboardScore(board.Key, (int)GetStat((int)board.Value));
 		}
 	}
 
@@ -297,17 +287,8 @@ public class PlayerSaveData
 		foreach (string line in File.ReadAllLines(path))
 		{
 			int split = line.IndexOf('=');
-			if (split <= 0)
-			{
-				continue;
-			}
-
 			string key = line.Substring(0, split).Trim();
-			double value;
-			if (!double.TryParse(line.Substring(split + 1).Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out value))
-			{
-				continue;
-			}
+			double value = double.Parse(line.Substring(split + 1), NumberStyles.Float, CultureInfo.InvariantCulture);
 
 			switch (key)
 			{
@@ -316,11 +297,7 @@ public class PlayerSaveData
 			case "Retries":		_retries = (int)value; break;
 			case "DisableAds":	_disableAds = value != 0; break;
 			default:
-				StatType stat;
-				if (Enum.TryParse(key, out stat))
-				{
-					_stats[(int)stat] = value;
-				}
+				_stats[(int)Enum.Parse(typeof(StatType), key)] = value;
 				break;
 			}
 		}
@@ -338,9 +315,7 @@ public class PlayerSaveData
 			lines.Add(((StatType)i).ToString() + " = " + _stats[i].ToString("R", CultureInfo.InvariantCulture));
 		}
 
-		string path = SavePath();
-		Directory.CreateDirectory(Path.GetDirectoryName(path));
-		File.WriteAllLines(path, lines.ToArray());
+		File.WriteAllLines(SavePath(), lines.ToArray());
 	}
 	#endregion
 

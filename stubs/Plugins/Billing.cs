@@ -27,7 +27,7 @@ public static class Billing
 	}
 
 	/// <summary>
-	/// Answers on a later frame with one product per id. The price follows the pack number at the
+	/// Answers on a later frame with one product per id. The price follows the pack digit at the
 	/// end of the id: pack 1 $0.99, pack 2 $2.99, pack 3 (and any other) $4.99.
 	/// </summary>
 	public static void RequestProducts(string[] ids, Action<List<Product>> callback)
@@ -36,7 +36,7 @@ public static class Billing
 		List<Product> products = new List<Product>();
 		foreach (string id in ids)
 		{
-			int pack = PackOf(id);
+			int pack = id[id.Length - 1] - '0';
 			Product p = new Product();
 			p.Id = id;
 			p.Price = pack == 1 ? "$0.99" : pack == 2 ? "$2.99" : "$4.99";
@@ -53,23 +53,6 @@ public static class Billing
 		bool paid = AnswerPaid;
 		Debug.Log("Billing: purchase of " + id + " answered " + (paid ? "paid" : "unpaid"));
 		PluginDispatcher.Later(delegate { callback(id, paid); });
-	}
-	#endregion
-
-	#region Helpers
-	private static int PackOf(string id)
-	{
-		int pack = 0;
-		int i = id.Length;
-		while (i > 0 && char.IsDigit(id[i - 1]))
-		{
-			i--;
-		}
-		if (i < id.Length)
-		{
-			int.TryParse(id.Substring(i), out pack);
-		}
-		return pack;
 	}
 	#endregion
 }

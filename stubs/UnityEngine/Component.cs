@@ -53,37 +53,24 @@ namespace UnityEngine
 
 		public Coroutine StartCoroutine(string methodName, object value)
 		{
-			MethodInfo m = Messages.Routine(GetType(), methodName);
+			MethodInfo m = Messages.Method(GetType(), methodName, true);
 			if (m == null)
 			{
 				Debug.LogError("Coroutine '" + methodName + "' couldn't be started: " + GetType().Name + " has no such IEnumerator method.");
 				return new Coroutine { done = true };
 			}
-			if (destroyed || !gameObject.Live)
-			{
-				return new Coroutine { done = true };
-			}
-			IEnumerator routine;
-			try
-			{
-				routine = (IEnumerator)m.Invoke(this, BindingFlags.DoNotWrapExceptions, null, Messages.Args(m, value), null);
-			}
-			catch (Exception e)
-			{
-				Debug.LogException(e);
-				return new Coroutine { done = true };
-			}
+			IEnumerator routine = (IEnumerator)m.Invoke(this, Messages.Args(m, value));
 			return Engine.StartCoroutine(this, routine, methodName);
 		}
 
 		public void StopCoroutine(string methodName)
 		{
-			Engine.StopCoroutines(this, methodName, false);
+			Engine.StopCoroutines(this, methodName);
 		}
 
 		public void StopAllCoroutines()
 		{
-			Engine.StopCoroutines(this, null, false);
+			Engine.StopCoroutines(this, null);
 		}
 	}
 

@@ -391,7 +391,7 @@ namespace UnityEngine
 		{
 			foreach (MonoBehaviour b in Collect(go, true))
 			{
-				StopCoroutines(b, null, true);
+				StopCoroutines(b, null);
 			}
 		}
 
@@ -413,7 +413,7 @@ namespace UnityEngine
 				List<MonoBehaviour> list = Collect(go, false);
 				foreach (MonoBehaviour b in list)
 				{
-					StopCoroutines(b, null, true);
+					StopCoroutines(b, null);
 				}
 				foreach (MonoBehaviour b in list)
 				{
@@ -436,15 +436,10 @@ namespace UnityEngine
 			}
 			else if (comp != null)
 			{
-				if (comp is Transform)
-				{
-					Debug.LogError("Destroying the Transform component is not allowed; destroy the GameObject instead.");
-					return;
-				}
 				MonoBehaviour b = comp as MonoBehaviour;
 				if (b != null)
 				{
-					StopCoroutines(b, null, true);
+					StopCoroutines(b, null);
 					if (b.awoken && !b.destroyedSent)
 					{
 						b.destroyedSent = true;
@@ -494,11 +489,12 @@ namespace UnityEngine
 			return co;
 		}
 
-		internal static void StopCoroutines(MonoBehaviour b, string name, bool all)
+		// Those started under name, or all of them for null.
+		internal static void StopCoroutines(MonoBehaviour b, string name)
 		{
 			foreach (Coroutine co in coroutines)
 			{
-				if (!co.done && ReferenceEquals(co.owner, b) && (all || name == null || co.name == name))
+				if (!co.done && ReferenceEquals(co.owner, b) && (name == null || co.name == name))
 				{
 					co.done = true;
 				}
@@ -573,8 +569,7 @@ namespace UnityEngine
 		internal MethodInfo Awake, Start, Update, FixedUpdate, OnDestroy;
 
 		static readonly Dictionary<Type, Messages> cache = new Dictionary<Type, Messages>();
-		static readonly Dictionary<(Type, string), MethodInfo> byName = new Dictionary<(Type, string), MethodInfo>();
-		static readonly Dictionary<(Type, string), MethodInfo> routines = new Dictionary<(Type, string), MethodInfo>();
+		static readonly Dictionary<(Type, string, bool), MethodInfo> byName = new Dictionary<(Type, string, bool), MethodInfo>();
 
 		internal static Messages For(Type t)
 		{
@@ -592,26 +587,14 @@ namespace UnityEngine
 			return m;
 		}
 
-		// A method taking no argument or one (SendMessage).
-		internal static MethodInfo Method(Type t, string name)
+		// A method taking no argument or one (SendMessage), or an IEnumerator one (StartCoroutine by name).
+		internal static MethodInfo Method(Type t, string name, bool enumerator = false)
 		{
 			MethodInfo m;
-			if (!byName.TryGetValue((t, name), out m))
+			if (!byName.TryGetValue((t, name, enumerator), out m))
 			{
-				m = Find(t, name, 1, false);
-				byName[(t, name)] = m;
-			}
-			return m;
-		}
-
-		// An IEnumerator method taking no argument or one (StartCoroutine by name).
-		internal static MethodInfo Routine(Type t, string name)
-		{
-			MethodInfo m;
-			if (!routines.TryGetValue((t, name), out m))
-			{
-				m = Find(t, name, 1, true);
-				routines[(t, name)] = m;
+				m = Find(t, name, 1, enumerator);
+				byName[(t, name, enumerator)] = m;
 			}
 			return m;
 		}
