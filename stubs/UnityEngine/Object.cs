@@ -101,27 +101,10 @@ namespace UnityEngine
 			return found.ToArray();
 		}
 
+		// The game clones GameObjects only.
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
 		{
-			return Clone(original, position, rotation);
-		}
-
-		// ---- cloning ----
-
-		static Object Clone(Object original, Vector3 position, Quaternion rotation)
-		{
-			if (IsNull(original))
-			{
-				throw new ArgumentException("The Object you want to instantiate is null.");
-			}
-			Component comp = original as Component;
-			GameObject source = comp != null ? comp.gameObject : original as GameObject;
-			if (source == null)
-			{
-				Object copy = (Object)original.MemberwiseClone();
-				copy.name = original.name + "(Clone)";
-				return copy;
-			}
+			GameObject source = (GameObject)original;
 			Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 			List<Component> originals = new List<Component>();
 			GameObject root = CloneTree(source, null, map, originals);
@@ -136,7 +119,7 @@ namespace UnityEngine
 			{
 				Engine.Activated(root);
 			}
-			return (Object)map[original];
+			return root;
 		}
 
 		// New objects and components for the hierarchy (no Awake yet; fields are copied afterwards).
@@ -273,15 +256,7 @@ namespace UnityEngine
 			{
 				return v;
 			}
-			object obj;
-			try
-			{
-				obj = Activator.CreateInstance(v.GetType(), true);
-			}
-			catch (MissingMethodException)
-			{
-				obj = RuntimeHelpers.GetUninitializedObject(v.GetType());
-			}
+			object obj = Activator.CreateInstance(v.GetType(), true);
 			CopyFields(v, obj, null, map, depth + 1);
 			return obj;
 		}
