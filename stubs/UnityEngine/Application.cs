@@ -120,26 +120,12 @@ namespace UnityEngine
 		public static Object Load(string path, Type type)
 		{
 			Object asset;
-			if (Engine.resources.TryGetValue(path, out asset) && asset)
+			if (Engine.resources.TryGetValue(path, out asset))
 			{
-				return type.IsInstanceOfType(asset) ? asset : null;
+				return asset;
 			}
-			if (!type.IsAssignableFrom(typeof(TextAsset)))
-			{
-				return null;
-			}
-			string dir = Path.Combine(AppContext.BaseDirectory, "Resources", Path.GetDirectoryName(path) ?? "");
-			if (!Directory.Exists(dir))
-			{
-				return null;
-			}
-			string[] files = Directory.GetFiles(dir, Path.GetFileName(path) + ".*");
-			if (files.Length == 0)
-			{
-				return null;
-			}
-			Array.Sort(files, StringComparer.Ordinal);
-			TextAsset text = new TextAsset(File.ReadAllText(files[0]));
+			string dir = Path.Combine(AppContext.BaseDirectory, "Resources", Path.GetDirectoryName(path));
+			TextAsset text = new TextAsset(File.ReadAllText(Directory.GetFiles(dir, Path.GetFileName(path) + ".*")[0]));
 			text.name = Path.GetFileName(path);
 			Engine.resources[path] = text;
 			return text;

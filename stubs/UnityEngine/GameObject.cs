@@ -81,22 +81,13 @@ namespace UnityEngine
 
 		public T AddComponent<T>() where T : Component
 		{
-			return (T)AddComponent(typeof(T));
-		}
-
-		public Component AddComponent(Type type)
-		{
-			if (type == typeof(Transform))
-			{
-				return m_Transform;
-			}
-			Component c = AddRaw(type);
+			Component c = AddRaw(typeof(T));
 			MonoBehaviour b = c as MonoBehaviour;
 			if (b != null)
 			{
 				Engine.Added(b);
 			}
-			return c;
+			return (T)c;
 		}
 
 		// Creates and attaches a component without any message.

@@ -66,14 +66,6 @@ namespace UnityEngine
 			{
 				return;
 			}
-			for (Transform t = newParent; t is not null; t = t.m_Parent)
-			{
-				if (ReferenceEquals(t, this))
-				{
-					Debug.LogError("Cannot make " + name + " a child of its own descendant " + newParent.name + ".");
-					return;
-				}
-			}
 			bool was = m_GameObject.Live;
 			Vector3 p = position, s = lossyScale;
 			Quaternion r = rotation;
