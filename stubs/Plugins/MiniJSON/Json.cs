@@ -8,27 +8,13 @@ namespace MiniJSON
 	{
 		/// <summary>
 		/// Objects become Dictionary&lt;string,object&gt;, arrays List&lt;object&gt;, numbers written with a point or
-		/// exponent double and others long, then string, bool and null. Text that is not JSON gives null.
+		/// exponent double and others long, then string, bool and null.
 		/// </summary>
 		public static object Deserialize(string json)
 		{
-			if (json == null)
+			using (JsonDocument doc = JsonDocument.Parse(json))
 			{
-				return null;
-			}
-			try
-			{
-				JsonDocumentOptions options = new JsonDocumentOptions();
-				options.AllowTrailingCommas = true;
-				options.CommentHandling = JsonCommentHandling.Skip;
-				using (JsonDocument doc = JsonDocument.Parse(json, options))
-				{
-					return Convert(doc.RootElement);
-				}
-			}
-			catch (JsonException)
-			{
-				return null;
+				return Convert(doc.RootElement);
 			}
 		}
 

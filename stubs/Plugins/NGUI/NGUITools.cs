@@ -12,10 +12,6 @@ public static class NGUITools
 	/// <summary>The first T on go or one of its parents, or null.</summary>
 	public static T FindInParents<T>(GameObject go) where T : Component
 	{
-		if (go == null)
-		{
-			return null;
-		}
 		for (Transform t = go.transform; t != null; t = t.parent)
 		{
 			T comp = t.GetComponent<T>();
@@ -43,7 +39,7 @@ public static class Localization
 			Load();
 		}
 		string value;
-		if (key != null && mTable != null && mTable.TryGetValue(key, out value))
+		if (mTable.TryGetValue(key, out value))
 		{
 			return value;
 		}
@@ -53,17 +49,12 @@ public static class Localization
 	static void Load()
 	{
 		TextAsset asset = Resources.Load("Localization", typeof(TextAsset)) as TextAsset;
-		if (asset == null)
-		{
-			Debug.LogWarning("[Localization] no Localization text in Resources");
-			return;
-		}
 		Dictionary<string, string> table = new Dictionary<string, string>();
 		foreach (string raw in asset.text.Split('\n'))
 		{
 			string line = raw.TrimEnd('\r');
 			int eq = line.IndexOf('=');
-			if (eq <= 0 || line.TrimStart().StartsWith("//"))
+			if (eq <= 0)
 			{
 				continue;
 			}

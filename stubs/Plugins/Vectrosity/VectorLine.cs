@@ -27,13 +27,7 @@ namespace Vectrosity
 
 		public bool active
 		{
-			set
-			{
-				if (vectorObject != null)
-				{
-					vectorObject.renderer.enabled = value;
-				}
-			}
+			set { vectorObject.renderer.enabled = value; }
 		}
 
 		public void Resize(Vector3[] points)
