@@ -118,7 +118,7 @@ public class PowerPellet : MonoBehaviour
 	#region Component Methods
 	void FixedUpdate ()
 	{
-		if(!isPaused && _FSM != null)
+		if(!isPaused)
 		{
 			_FSM.Execute();
 		}
@@ -127,9 +127,6 @@ public class PowerPellet : MonoBehaviour
 	void UpdateState (States s)
 	{
 		_state = s;
-
-		if(!animBase)
-			return;
 
 		switch(s)
 		{
@@ -166,13 +163,10 @@ public class PowerPellet : MonoBehaviour
 	/// </summary>
 	private void StepLoop(float step)
 	{
-		if(_points.Count < 2)
-			return;
-
 		while(step > 0f)
 		{
 			Vector3 target = _points[_pointIndex];
-			float dist = Mathf.Sqrt((target - _transform.position).sqrMagnitude);
+			float dist = (target - _transform.position).magnitude;
 			if(dist > step)
 			{
 				_transform.position = Vector3.MoveTowards(_transform.position, target, step);
@@ -190,14 +184,8 @@ public class PowerPellet : MonoBehaviour
 	// Update active state
 	private void SetActive(bool active)
 	{
-		if(animBase)
-		{
-			animBase.renderer.enabled = active;
-		}
-		if(collider)
-		{
-			collider.enabled = active;
-		}
+		animBase.renderer.enabled = active;
+		collider.enabled = active;
 	}
 	#endregion
 
@@ -205,10 +193,7 @@ public class PowerPellet : MonoBehaviour
 	public void Pause(bool pause)
 	{
 		isPaused = pause;
-		if(animBase)
-		{
-			animBase.animation.enabled = !pause;
-		}
+		animBase.animation.enabled = !pause;
 	}
 
 	public void ChangeState(States s)
@@ -218,8 +203,8 @@ public class PowerPellet : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Appears on the first corner of the current room's polygon and starts moving along it. A
-	/// live pellet ignores Spawn.
+	/// Appears on the first corner of the current room's polygon and heads for the next. A live
+	/// pellet ignores Spawn.
 	/// </summary>
 	public void Spawn()
 	{
@@ -227,12 +212,8 @@ public class PowerPellet : MonoBehaviour
 			return;
 
 		isAlive = true;
-		_pointIndex = 0;
-		_transform.position = _points.Count > 0 ? _points[0] : new Vector3(ObjectManager.RoomOffset, ObjectManager.HEIGHT_PELLET, 0f);
-		if(_points.Count > 1)
-		{
-			_pointIndex = 1;
-		}
+		_transform.position = _points[0];
+		_pointIndex = 1;
 		// Leaving Inactive runs its Exit, which shows the pellet again.
 		_FSM.ChangeState(States.Move);
 	}
@@ -244,12 +225,9 @@ public class PowerPellet : MonoBehaviour
 	public void UpdateRoom(List<Vector3> points)
 	{
 		_points.Clear();
-		if(points != null)
+		for(int i = 0; i < points.Count; i++)
 		{
-			for(int i = 0; i < points.Count; i++)
-			{
-				_points.Add(new Vector3(ObjectManager.RoomOffset + points[i].x, ObjectManager.HEIGHT_PELLET, points[i].z));
-			}
+			_points.Add(new Vector3(ObjectManager.RoomOffset + points[i].x, ObjectManager.HEIGHT_PELLET, points[i].z));
 		}
 
 		ChangeState(States.Inactive);
