@@ -85,19 +85,15 @@ public static class MainScene
 
 		GameObject sounds = Make("GameAudio", null, Vector3.zero);
 		GameAudio gameAudio = Add<GameAudio>(sounds);
-		foreach (FieldInfo f in typeof(GameAudio).GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
+		foreach (FieldInfo f in typeof(GameAudio).GetFields(BindingFlags.Public | BindingFlags.Instance))
 		{
 			if (f.FieldType == typeof(AudioFile))
 			{
-				AudioFile file = (AudioFile)f.GetValue(gameAudio) ?? new AudioFile();
-				file.clip = new AudioClip(f.Name, 1f);
-				f.SetValue(gameAudio, file);
+				((AudioFile)f.GetValue(gameAudio)).clip = new AudioClip(f.Name, 1f);
 			}
 			else if (f.FieldType == typeof(AudioGroup))
 			{
-				AudioGroup group = (AudioGroup)f.GetValue(gameAudio) ?? new AudioGroup();
-				group.clipsAG = new AudioClip[] { new AudioClip(f.Name + "_1", 1f), new AudioClip(f.Name + "_2", 1f) };
-				f.SetValue(gameAudio, group);
+				((AudioGroup)f.GetValue(gameAudio)).clipsAG = new AudioClip[] { new AudioClip(f.Name + "_1", 1f), new AudioClip(f.Name + "_2", 1f) };
 			}
 		}
 	}
@@ -115,8 +111,7 @@ public static class MainScene
 
 			GameObject prefab = Make("VFX_" + EffectIds[i], null, Vector3.zero);
 			Add<ParticleSystem>(prefab);
-			Engine.MakeAsset(prefab);
-			Engine.RegisterResource("Prefabs/VFX/" + EffectIds[i], prefab);
+			Engine.RegisterResource("Prefabs/VFX/" + EffectIds[i], Asset(prefab));
 		}
 	}
 

@@ -72,8 +72,8 @@ public class GameAudio : MonoBehaviour
 	public AudioFile uiMiniGameStopSFX = new AudioFile();
 	public AudioFile uiMiniGameWinSFX = new AudioFile();
 	public AudioFile uiMiniGameLoseSFX = new AudioFile();
-	public AudioGroup uiGuy1SFX = new AudioGroup() { clipsAG = new AudioClip[0] };
-	public AudioGroup uiGuy2SFX = new AudioGroup() { clipsAG = new AudioClip[0] };
+	public AudioGroup uiGuy1SFX = new AudioGroup();
+	public AudioGroup uiGuy2SFX = new AudioGroup();
 	#endregion
 
 	#region Unity Messages

@@ -18,8 +18,8 @@ public class PanelConnect : MonoBehaviour
 	#region Public Functions
 	public void Enable(string textKey)
 	{
-		// An empty key shows the panel without text.
-		label.text = string.IsNullOrEmpty(textKey) ? string.Empty : Localization.Localize(textKey);
+		// An empty key localizes to itself: the panel shows without text.
+		label.text = Localization.Localize(textKey);
 		gameObject.SetActive(true);
 	}
 

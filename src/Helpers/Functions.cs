@@ -5,33 +5,21 @@ namespace Helpers
 	public static class Functions
 	{
 		/// <summary>
-		/// Picks one entry with a chance proportional to its weight; an entry of weight 0 (or less)
-		/// is never picked. Returns null when the list holds no positive weight.
+		/// Picks one entry with a chance proportional to its weight; an entry of weight 0 is never
+		/// picked.
 		/// </summary>
 		public static WeightedObject Choose(List<WeightedObject> list)
 		{
 			int total = 0;
 			for (int i = 0; i < list.Count; ++i)
 			{
-				if (list[i].Weight > 0)
-				{
-					total += list[i].Weight;
-				}
-			}
-
-			if (total <= 0)
-			{
-				return null;
+				total += list[i].Weight;
 			}
 
 			// 0 .. total-1; each entry owns a run of values as long as its weight.
 			int roll = UnityEngine.Random.Range(0, total);
 			for (int i = 0; i < list.Count; ++i)
 			{
-				if (list[i].Weight <= 0)
-				{
-					continue;
-				}
 				if (roll < list[i].Weight)
 				{
 					return list[i];
