@@ -33,7 +33,6 @@ namespace Welderix.Util
 		private Dictionary<TState, FSMState<TOwner, TState>> _states = new Dictionary<TState, FSMState<TOwner, TState>>();
 		private TState _first;
 		private TState _current;
-		private bool _entered;
 		#endregion
 
 		#region Constructor
@@ -59,38 +58,19 @@ namespace Welderix.Util
 		public void Enter()
 		{
 			_current = _first;
-			_entered = true;
-			FSMState<TOwner, TState> state;
-			if (_states.TryGetValue(_current, out state))
-			{
-				state.Enter();
-			}
+			_states[_current].Enter();
 		}
 
 		public void Execute()
 		{
-			FSMState<TOwner, TState> state;
-			if (_entered && _states.TryGetValue(_current, out state))
-			{
-				state.Execute();
-			}
+			_states[_current].Execute();
 		}
 
 		public void ChangeState(TState next)
 		{
-			FSMState<TOwner, TState> state;
-			if (_entered && _states.TryGetValue(_current, out state))
-			{
-				state.Exit();
-			}
-
+			_states[_current].Exit();
 			_current = next;
-			_entered = true;
-
-			if (_states.TryGetValue(_current, out state))
-			{
-				state.Enter();
-			}
+			_states[_current].Enter();
 		}
 		#endregion
 	}

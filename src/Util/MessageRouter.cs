@@ -74,11 +74,7 @@ namespace Welderix.Util
 
 		private void Unregister(Type type, Action<Message> handler)
 		{
-			List<Action<Message>> list;
-			if (_handlers.TryGetValue(type, out list))
-			{
-				list.Remove(handler);
-			}
+			_handlers[type].Remove(handler);
 		}
 		#endregion
 	}
