@@ -8,7 +8,6 @@ namespace UnityEngine
 		internal static float s_Delta, s_Unscaled;
 		internal static int s_Frame;
 		internal static bool inFixed;
-		static float scale = 1f;
 
 		// Inside FixedUpdate: the fixed clock and step.
 		public static float time { get { return (float)(inFixed ? s_FixedTime : s_Time); } }
@@ -18,11 +17,7 @@ namespace UnityEngine
 		public static float unscaledDeltaTime { get { return s_Unscaled; } }
 		public static int frameCount { get { return s_Frame; } }
 
-		public static float timeScale
-		{
-			get { return scale; }
-			set { scale = value < 0f ? 0f : value; }
-		}
+		public static float timeScale { get; set; } = 1f;
 
 		internal static void Reset()
 		{
@@ -30,7 +25,7 @@ namespace UnityEngine
 			s_Delta = s_Unscaled = 0f;
 			s_Frame = 0;
 			inFixed = false;
-			scale = 1f;
+			timeScale = 1f;
 			fixedDeltaTime = 0.02f;
 		}
 	}
