@@ -170,6 +170,7 @@ public class AdManager : MonoBehaviour
 			{
 				Debug.LogWarning("Failed to show video ad.");
 				UIManager.Instance.ShowConnecting(false);
+				AudioManager.Instance.MuteAd(false);
 			}
 		}
 		else
@@ -208,6 +209,7 @@ public class AdManager : MonoBehaviour
 					_adActive = false;
 					Debug.LogWarning("Failed to play AdColony Video Offer.");
 					UIManager.Instance.ShowConnecting(false);
+					AudioManager.Instance.MuteAd(false);
 				}
 			}
 		}

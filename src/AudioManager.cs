@@ -172,6 +172,7 @@ public class AudioManager : MonoBehaviour {
 		CollectibleSource.StopAudio();
 		CollectibleAltSource.StopAudio();
 		UIActionsSource.StopAudio();
+		UIActionsAltSource.StopAudio();
 		MusicSource.StopAudio();
 	}
 	

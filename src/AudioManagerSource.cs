@@ -17,15 +17,15 @@ public class AudioManagerSource : MonoBehaviour {
 	public bool Mute {
 		get {return _mute;} 
 		set { 
-			_mute = value; 
 			if (value){
 				// Remembers the live volume so unmute restores it; a fade in progress when muted
-				// restores to that mid-fade level.
-				currentClipVolume = audioSource.volume;
+				// restores to that mid-fade level. Muting again keeps the first remembered volume.
+				if (!_mute) currentClipVolume = audioSource.volume;
 				audioSource.volume = 0;
 			} else {
 				audioSource.volume = currentClipVolume;
 			}
+			_mute = value; 
 		}
 	}
 
@@ -85,7 +85,7 @@ public class AudioManagerSource : MonoBehaviour {
 			float volChange = -(audioSource.volume / prevFadeOut * Time.deltaTime);
 			while(audioSource.isPlaying && vol > 0){
 				vol += volChange;			
-				audioSource.volume = vol;
+				audioSource.volume = _mute ? 0 : vol;
 				yield return 0;
 			}
 		} else if (audioSource.isPlaying) {
@@ -106,16 +106,17 @@ public class AudioManagerSource : MonoBehaviour {
 				audioSource.Play();
 				while (vol < volume) {
 					vol += volChange;			
-					audioSource.volume = vol;
+					audioSource.volume = _mute ? 0 : vol;
 					yield return 0;
 				}
 			} else {
-				audioSource.volume = volume;
+				audioSource.volume = _mute ? 0 : volume;
 				audioSource.Play();
 			}
 
 			if (fadeOut > 0){
-				float vol = audioSource.volume = volume;
+				float vol = volume;
+				audioSource.volume = _mute ? 0 : vol;
 				float volChange = -volume / fadeOut * Time.deltaTime;
 				// Waits so the fade-out ends near the clip's end; for a looping clip this fades
 				// once and leaves the loop playing silently.
@@ -126,7 +127,7 @@ public class AudioManagerSource : MonoBehaviour {
 				while (vol > 0){
 					
 					vol += volChange;			
-					audioSource.volume = vol;
+					audioSource.volume = _mute ? 0 : vol;
 					yield return 0;
 				}
 			} 

@@ -39,7 +39,7 @@ public class PanelLoad : MonoBehaviour {
 
 	IEnumerator Load(){
 		int count = 0;
-		float t = Time.time;
+		float t = Time.timeSinceLevelLoad;
 		ObjectManager objManager = ObjectManager.Instance;
 		while(objManager.LoadProgress < 1f){
 			progressBar.value = objManager.LoadProgress;

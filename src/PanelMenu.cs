@@ -24,6 +24,7 @@ public class PanelMenu : MonoBehaviour {
 			colliderGame.enabled = true;
 		}else{
 			label.alpha = 0f;
+			TweenAlpha.Begin(label.gameObject, 0f, 0f);	// stops a pulse left by Enable(true)
 
 			spriteOptions.cachedTransform.parent.gameObject.SetActive(false);
 			spriteStore.cachedTransform.parent.gameObject.SetActive(false);

@@ -345,14 +345,17 @@ public class UIManager : MonoBehaviour
 	}
 	public void OnButton_Restart() 
 	{	
+		if (Time.time - _inputLast < INPUT_DELAY)
+			return;
+
 		ScoreManager.Instance.RestartStats(true, false);
 		AudioManager.Instance.PlayUIMiniGameWinAudio();
 		OnButton_Reset();
 	}
 	public void OnButton_Reset() 
 	{	
-		// Blocks a reset within INPUT_DELAY seconds of the last OnButton_Input call.
-		// OnButton_Restart still plays its sound and clears stats even when this returns early.
+		// Blocks a reset within INPUT_DELAY seconds of the last OnButton_Input call; OnButton_Restart
+		// checks the same first, so it clears no stats for a blocked reset.
 		if (Time.time - _inputLast < INPUT_DELAY)
 			return;
 
@@ -531,6 +534,8 @@ public class UIManager : MonoBehaviour
 				_uiAnim.Play("Turn_On");
 				break;
 			case GameManager.GameState.ENDGAME:
+				ShowPause(false);
+				AdjustUIHeight(false);
 				_pnlEndgame.Disable(false);
 				StartCoroutine(_pnlEndgame.DisableAnim());
 				_pnlScore.Disable();
@@ -594,6 +599,7 @@ public class UIManager : MonoBehaviour
 				_pnlPause.Disable();
 				_pnlInfo.Disable();
 				_uiAnim.Play("Paused_Monitor5_Exit", PlayMode.StopAll);
+				AdjustUIHeight(false);
 				break;
 			case GameManager.GameState.ENDGAME:
 				ShowPause(false);
@@ -715,6 +721,8 @@ public class UIManager : MonoBehaviour
 				_pnlScore.Disable();
 				break;
 			case GameManager.GameState.ENDGAME:
+				ShowPause(false);
+				AdjustUIHeight(false);
 				_pnlScore.Disable();
 				_pnlEndgame.Disable(true);
 				StartCoroutine(_pnlEndgame.DisableAnim());

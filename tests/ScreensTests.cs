@@ -58,6 +58,8 @@ public class ScreensTests
 		s.Run("press UIManager.OnButton_Restart");
 		Assert.Equal(State.PREGAME, GameManager.State);
 		s.WaitFor(State.GAME);
+		// The monitor raised for the pause comes back down for play.
+		Assert.Equal(0.025f, UI.UIAnim.transform.position.y, 3);
 		// The new game counts its own ten pellets to the multiplier bonus.
 		Pellets(9);
 		Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<Bonus>(), b => b.Alive);
