@@ -65,8 +65,8 @@ public class GameManager : MonoBehaviour
     #region Unity Stuff
 
     /// <summary>
-    /// First instance becomes the singleton; any later copy destroys itself at once. State is still
-    /// reset to NULL even on that path.
+    /// First instance becomes the singleton; any later copy destroys itself at once and leaves the
+    /// state alone.
     /// </summary>
     void Awake()
     {
@@ -77,6 +77,7 @@ public class GameManager : MonoBehaviour
         else
         {
             DestroyImmediate(gameObject);
+            return;
         }
 
         _state = GameState.NULL;
@@ -115,7 +116,10 @@ public class GameManager : MonoBehaviour
 
     void OnDestroy()
     {
-        IAP.ShutdownIAP();
+        if (_instance == this)
+        {
+            IAP.ShutdownIAP();
+        }
     }
     #endregion
 

@@ -323,8 +323,8 @@ public class ObjectManager : MonoBehaviour
         yield return 0;
         yield return 0;
 
-        // Sets the raw counter to 1, not loadMax, so LoadProgress drops to 1/71 at the end.
-        loadProgress = 1;
+        // Sets the raw counter to loadMax, so LoadProgress reaches 1 at the end.
+        loadProgress = loadMax;
     }
     #endregion
 
@@ -373,6 +373,8 @@ public class ObjectManager : MonoBehaviour
             _cachedPellets[a].ChangeState(Pellet.States.Inactive);
         }
         _cachedPowerPellet.ChangeState(PowerPellet.States.Inactive);
+        _cachedEnemyChaser.ChangeState(EnemyChaser.States.Inactive);
+        _cachedBonus.ChangeState(Bonus.States.Inactive);
     }
     #endregion
 
@@ -737,7 +739,7 @@ public class ObjectManager : MonoBehaviour
                         _cachedPellets[a].Idle(true);
                     }
 
-                    StopEnemySpawningRoutines();
+                    StopCoroutine(COROUTINE_ENEMY_RESPAWN);
 
                     AudioManager.Instance.PlayGlobberFreezeAudio();
 

@@ -82,6 +82,7 @@ public class PlayTests
 	{
 		GameSession s = new GameSession();
 		s.ToMenu();
+		Assert.Equal(1f, ObjectManager.Instance.LoadProgress);
 		s.Run("press PanelMenu.OnButton_Start");
 		Assert.Equal(State.PREGAME, GameManager.State);
 		s.Run("wait 0.6");
@@ -92,6 +93,18 @@ public class PlayTests
 		Assert.Contains("label UIManager/PanelScore/LabelScore: 0", look);
 		Assert.Contains("label UIManager/PanelScore/LabelMultiplier: x 1", look);
 		Assert.Contains("label UIManager/PanelScore/LabelRetries: x " + GameManager.Instance.SaveData.Retries, look);
+
+		// A second GameManager destroys itself and leaves the running game and the store alone.
+		new GameObject("GameManager").AddComponent<GameManager>();
+		Assert.Equal(State.GAME, GameManager.State);
+		Assert.True(IAP.IAPAvailable);
+
+		// A restart clears the chaser and a live bonus along with the pellets and enemies.
+		ObjectManager.Instance.SpawnEnemy(new Vector3(0, ObjectManager.HEIGHT_ENEMY, 0), true);
+		ObjectManager.Instance.SpawnMultiplier(new Vector3(5, 0.4f, 5));
+		s.Run("wait 0.5", "press UIManager.OnButton_Pause", "wait 1", "press UIManager.OnButton_Restart");
+		Assert.DoesNotContain("enemy chaser", s.Look());
+		Assert.False(TheBonus.Alive);
 	}
 
 	[Fact]
