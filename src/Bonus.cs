@@ -104,7 +104,7 @@ public class Bonus : MonoBehaviour
 			if(!Owner.pathActive)
 				return;
 			
-			float _runningSpeed = SPEED * Time.fixedDeltaTime;
+			float _runningSpeed = Owner._speed * Time.fixedDeltaTime;
 			
 			// Each pass moves up to _runningSpeed, then lowers it by 1. At 35 and a 0.02 s fixed
 			// step it is 0.7, so this runs once per tick.

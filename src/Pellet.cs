@@ -134,7 +134,7 @@ public class Pellet : MonoBehaviour
 		_FSM.Enter();
 	}
 	
-	void Update () 
+	void FixedUpdate () 
 	{
 		if(!isPaused)
 		{
@@ -211,7 +211,7 @@ public class Pellet : MonoBehaviour
 	// Triggers a random blink animation
 	private void ActivateBlinkAnim(bool activate)
 	{
-		if(isAlive)
+		if(isAlive || !activate)
 		{
 			// The coroutine is started and stopped by name so that StopCoroutine(string) can find
 			// it.
@@ -302,7 +302,7 @@ public class Pellet : MonoBehaviour
 	public void Pause(bool pause)
 	{
 		isPaused = pause;
-		// Freezes animation alongside the FSM, because Update skips Execute while paused.
+		// Freezes animation alongside the FSM, because FixedUpdate skips Execute while paused.
 		animBase.animation.enabled = !pause;
 		
 		if(!pause)
@@ -406,7 +406,7 @@ public class Pellet : MonoBehaviour
 
 	/// <summary>
 	/// Moves along the path by at most step, then step-1 and so on while step stays above zero. For
-	/// example, a step of 2.5 allows moves of up to 2.5, 1.5 and 0.5, so one long frame can pass
+	/// example, a step of 2.5 allows moves of up to 2.5, 1.5 and 0.5, so one large step can pass
 	/// several waypoints.
 	/// </summary>
 	private void StepPath(float step)

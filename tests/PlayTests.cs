@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Welderix.Util;
 using Xunit;
@@ -136,6 +137,9 @@ public class PlayTests
 		Vector3 was = alive[0].transform.position;
 		s.Run("wait 1");
 		Assert.True(Flat(was, alive[0].transform.position) > 1);
+		// A second of game time walks the pellet its own speed, whatever the frame rate.
+		float walk = (float)typeof(Pellet).GetField("_speedWalk", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(alive[0]);
+		Assert.True(Flat(was, alive[0].transform.position) > 0.9f * walk);
 
 		bool fled = false;
 		EatUntil(s, () => { fled |= UnityEngine.Object.FindObjectsOfType<Pellet>().Any(p => p._state == Pellet.States.Run); return Eaten() >= 1; }, 15);
@@ -155,7 +159,13 @@ public class PlayTests
 		Assert.Equal(SwarmBase.SPEED_BASE + 2 * SwarmBase.SPEED_INCREMENT, SwarmManager.Instance.Speed, 3);
 
 		int hammers = GameManager.Instance.SaveData.Retries;
+		// At x 50 the bonus speed is 35 + 0.6 x 50 = 65: each 0.02 s step moves 1.3, then 0.3; 8 in 0.1 s.
+		ScoreManager.Instance.AddMultiplier(48);
 		ObjectManager.Instance.SpawnRetry(Body + new Vector3(0, 0, 5));
+		s.Run("wait 0.1");
+		Vector3 flying = TheBonus.transform.position;
+		s.Run("wait 0.1");
+		Assert.True(Flat(flying, TheBonus.transform.position) > 6);
 		Collect(s);
 		Assert.Equal(hammers + 1, GameManager.Instance.SaveData.Retries);
 		Assert.Contains("LabelRetries: x " + (hammers + 1), s.Look());
