@@ -24,7 +24,7 @@ public class Door : MonoBehaviour {
 	// FUNCTIONS
 	public void Reset()
 	{
-		animBase.Play(ANIM_OPEN);
+		animBase.Play(ANIM_CLOSE);
 		collider.enabled = false;
 		WallLight.enabled = true;
 		WallDark.enabled = false;

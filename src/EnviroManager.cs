@@ -51,7 +51,7 @@ public class EnviroManager : MonoBehaviour
         }
         else
         {
-            currentSpeed = 3.825f;
+            currentSpeed = 1.0f + (50 * SPEED_ANIM_INCREASE);
         }
 
         //Play animations continue on

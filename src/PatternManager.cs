@@ -41,9 +41,9 @@ public class PatternManager : MonoBehaviour
 		
         if (spawnPatterns.Count > 0)
 		{
-            // The int Random.Range excludes its upper bound, so with 5 patterns this picks 0 to 2
-            // and never the last two.
-            int rand = Random.Range(0, spawnPatterns.Count - 2);
+            // The int Random.Range excludes its upper bound, so with 5 patterns this picks 0 to 3
+            // and leaves the last one for the final pick.
+            int rand = Random.Range(0, spawnPatterns.Count - 1);
             patternNum = rand;
             _currentPattern = spawnPatterns[patternNum];
             _currentPattern.StartPatternSpawn(ObjectManager.SpawnDelay);
@@ -70,7 +70,7 @@ public class PatternManager : MonoBehaviour
 
         if (_patternIndex < spawnPatterns.Count)
         {
-            int rand = Random.Range(0, spawnPatterns.Count - 2);
+            int rand = Random.Range(0, spawnPatterns.Count - 1);
 
             // Avoids repeating the previous pattern by stepping to a neighbour.
             if (rand == patternNum)
@@ -137,7 +137,7 @@ public class PatternManager : MonoBehaviour
         //Are there more patterns?
         if (_patternIndex < spawnPatterns.Count)
         {
-            int rand = Random.Range(0, spawnPatterns.Count - 2);
+            int rand = Random.Range(0, spawnPatterns.Count - 1);
 
             if (rand == patternNum)
             {

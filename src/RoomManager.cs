@@ -255,8 +255,8 @@ public class RoomManager : MonoBehaviour
     private void PauseRoom(bool pause)
     {
         _roomPaused = pause;
-        // Room 0 stands in while the index is still -1 after a reset.
-        rooms[_roomIndex > -1 ? _roomIndex : 0].PauseRoom(pause);
+        // The shown room, which stays current while the index is -1 after a reset.
+        _currentRoom.PauseRoom(pause);
 
 		for (int i = 0; i < doors.Length; i++)
 		{

@@ -13,6 +13,12 @@ public class PlayTests
 	static Vector3 Body { get { return UnityEngine.Object.FindObjectsOfType<SwarmBase>()[0].transform.position; } }
 	static Bonus TheBonus { get { return UnityEngine.Object.FindObjectsOfType<Bonus>()[0]; } }
 
+	/// <summary>The clip the stand-in animation plays now.</summary>
+	static string Clip(SmoothMoves.BoneAnimation a)
+	{
+		return (string)typeof(SmoothMoves.BoneAnimation).GetField("mCurrent", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(a);
+	}
+
 	static int Eaten()
 	{
 		int p, e, c, r;
@@ -193,6 +199,19 @@ public class PlayTests
 		Assert.Contains("room 2 FAST", look);
 		Assert.True(Flat(Seen(look), new Vector3(70, 0, 0)) < 1);
 		Assert.All(RoomManager.Instance.doors, d => Assert.False(d.collider.enabled));
+
+		// A room's first pattern is any but the last, which the final pick keeps.
+		PatternManager patterns = RoomManager.Instance.CurrentRoom.patternManager;
+		FieldInfo current = typeof(PatternManager).GetField("_currentPattern", BindingFlags.NonPublic | BindingFlags.Instance);
+		int[] firsts = Enumerable.Range(0, 20).Select(i => { patterns.StartPattern(); return patterns.spawnPatterns.IndexOf((SpawnPattern)current.GetValue(patterns)); }).Distinct().OrderBy(i => i).ToArray();
+		Assert.Equal(new[] { 0, 1 }, firsts);
+
+		// Back in the menu the open doors of a complete room show closed again.
+		CompleteRoom();
+		s.Run("press UIManager.OnButton_Pause", "wait 1", "press UIManager.OnButton_Menu_Pause");
+		s.WaitFor(State.MENU);
+		Assert.All(RoomManager.Instance.doors, d => Assert.False(d.collider.enabled));
+		Assert.All(RoomManager.Instance.doors, d => Assert.Equal("Closing", Clip(d.animBase)));
 	}
 
 	[Fact]
