@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Welderix.Util;
 using Xunit;
@@ -11,6 +12,12 @@ public class PlayTests
 {
 	static Vector3 Body { get { return UnityEngine.Object.FindObjectsOfType<SwarmBase>()[0].transform.position; } }
 	static Bonus TheBonus { get { return UnityEngine.Object.FindObjectsOfType<Bonus>()[0]; } }
+
+	/// <summary>The clip the stand-in animation plays now.</summary>
+	static string Clip(SmoothMoves.BoneAnimation a)
+	{
+		return (string)typeof(SmoothMoves.BoneAnimation).GetField("mCurrent", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(a);
+	}
 
 	static int Eaten()
 	{
@@ -82,6 +89,7 @@ public class PlayTests
 	{
 		GameSession s = new GameSession();
 		s.ToMenu();
+		Assert.Equal(1f, ObjectManager.Instance.LoadProgress);
 		s.Run("press PanelMenu.OnButton_Start");
 		Assert.Equal(State.PREGAME, GameManager.State);
 		s.Run("wait 0.6");
@@ -92,6 +100,18 @@ public class PlayTests
 		Assert.Contains("label UIManager/PanelScore/LabelScore: 0", look);
 		Assert.Contains("label UIManager/PanelScore/LabelMultiplier: x 1", look);
 		Assert.Contains("label UIManager/PanelScore/LabelRetries: x " + GameManager.Instance.SaveData.Retries, look);
+
+		// A second GameManager destroys itself and leaves the running game and the store alone.
+		new GameObject("GameManager").AddComponent<GameManager>();
+		Assert.Equal(State.GAME, GameManager.State);
+		Assert.True(IAP.IAPAvailable);
+
+		// A restart clears the chaser and a live bonus along with the pellets and enemies.
+		ObjectManager.Instance.SpawnEnemy(new Vector3(0, ObjectManager.HEIGHT_ENEMY, 0), true);
+		ObjectManager.Instance.SpawnMultiplier(new Vector3(5, 0.4f, 5));
+		s.Run("wait 0.5", "press UIManager.OnButton_Pause", "wait 1", "press UIManager.OnButton_Restart");
+		Assert.DoesNotContain("enemy chaser", s.Look());
+		Assert.False(TheBonus.Alive);
 	}
 
 	[Fact]
@@ -123,6 +143,9 @@ public class PlayTests
 		Vector3 was = alive[0].transform.position;
 		s.Run("wait 1");
 		Assert.True(Flat(was, alive[0].transform.position) > 1);
+		// A second of game time walks the pellet its own speed, whatever the frame rate.
+		float walk = (float)typeof(Pellet).GetField("_speedWalk", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(alive[0]);
+		Assert.True(Flat(was, alive[0].transform.position) > 0.9f * walk);
 
 		bool fled = false;
 		EatUntil(s, () => { fled |= UnityEngine.Object.FindObjectsOfType<Pellet>().Any(p => p._state == Pellet.States.Run); return Eaten() >= 1; }, 15);
@@ -142,7 +165,13 @@ public class PlayTests
 		Assert.Equal(SwarmBase.SPEED_BASE + 2 * SwarmBase.SPEED_INCREMENT, SwarmManager.Instance.Speed, 3);
 
 		int hammers = GameManager.Instance.SaveData.Retries;
+		// At x 50 the bonus speed is 35 + 0.6 x 50 = 65: each 0.02 s step moves 1.3, then 0.3; 8 in 0.1 s.
+		ScoreManager.Instance.AddMultiplier(48);
 		ObjectManager.Instance.SpawnRetry(Body + new Vector3(0, 0, 5));
+		s.Run("wait 0.1");
+		Vector3 flying = TheBonus.transform.position;
+		s.Run("wait 0.1");
+		Assert.True(Flat(flying, TheBonus.transform.position) > 6);
 		Collect(s);
 		Assert.Equal(hammers + 1, GameManager.Instance.SaveData.Retries);
 		Assert.Contains("LabelRetries: x " + (hammers + 1), s.Look());
@@ -170,6 +199,19 @@ public class PlayTests
 		Assert.Contains("room 2 FAST", look);
 		Assert.True(Flat(Seen(look), new Vector3(70, 0, 0)) < 1);
 		Assert.All(RoomManager.Instance.doors, d => Assert.False(d.collider.enabled));
+
+		// A room's first pattern is any but the last, which the final pick keeps.
+		PatternManager patterns = RoomManager.Instance.CurrentRoom.patternManager;
+		FieldInfo current = typeof(PatternManager).GetField("_currentPattern", BindingFlags.NonPublic | BindingFlags.Instance);
+		int[] firsts = Enumerable.Range(0, 20).Select(i => { patterns.StartPattern(); return patterns.spawnPatterns.IndexOf((SpawnPattern)current.GetValue(patterns)); }).Distinct().OrderBy(i => i).ToArray();
+		Assert.Equal(new[] { 0, 1 }, firsts);
+
+		// Back in the menu the open doors of a complete room show closed again.
+		CompleteRoom();
+		s.Run("press UIManager.OnButton_Pause", "wait 1", "press UIManager.OnButton_Menu_Pause");
+		s.WaitFor(State.MENU);
+		Assert.All(RoomManager.Instance.doors, d => Assert.False(d.collider.enabled));
+		Assert.All(RoomManager.Instance.doors, d => Assert.Equal("Closing", Clip(d.animBase)));
 	}
 
 	[Fact]
