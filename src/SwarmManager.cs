@@ -311,6 +311,7 @@ public class SwarmManager : MonoBehaviour
 		{
 		case SwarmState.DEATH:
 			
+			StopAllCoroutines();
 			GameManager.Instance.AttemptChangeState(GameManager.GameState.DEATH);
 			
 			break;

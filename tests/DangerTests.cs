@@ -90,6 +90,13 @@ public class DangerTests
 		s.Run("tap 0 -20");
 		s.WaitFor(State.GAME, 2);
 		Assert.Equal(Swarm.SINGLE, SwarmManager.Instance.State);
+
+		// Caught again within the next respawn's second: its pending change to SINGLE leaves the dead swarm frozen.
+		s.WaitFor(State.DEATH, 15);
+		s.Run("wait 1", "press UIManager.OnButton_Retry", "tap 0 -20", "tap 0 -20");
+		ObjectManager.Instance.SpawnEnemy(SwarmManager.Instance.SwarmCenter);
+		s.Run("wait 0.5", "tap 0 -20", "wait 2");
+		Assert.Equal(Swarm.DEATH, SwarmManager.Instance.State);
 	}
 
 	/// <summary>
