@@ -239,6 +239,7 @@ public class Swarmling : MonoBehaviour
 		switch(newState)
 		{
 		case SwarmManager.SwarmState.DEATH:
+			StopAllCoroutines();
 			_FSM.ChangeState(States.Inactive);
 			break;
 			
