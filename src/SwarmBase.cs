@@ -194,11 +194,12 @@ public class SwarmBase : MonoBehaviour {
 	}
 	
 	void OnDestroy() {
-		// Returns the claimed path to the pool when the object is destroyed.
+		// Returns the claimed path to the pool and removes the path line when the object is destroyed.
 		if (path != null) {
 			path.Release(this);
 		}
 		path = null;
+		Destroy(_pathLine.vectorObject);
 	}
 	#endregion
 	
