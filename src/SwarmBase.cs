@@ -474,6 +474,7 @@ public class SwarmBase : MonoBehaviour {
 	
 	/** Callback for start path method */
 	void PathCalculated(Path points) {
+		if (_state != States.Move) return;
 		if (!points.error) {
 			// Initialize path object parameters
 			path = points;
