@@ -492,7 +492,7 @@ public class SwarmBase : MonoBehaviour {
 			}
 			
 			// Update initial target
-			pathTarget = new Vector3(pathPoints[pathIndex].x, 1, pathPoints[pathIndex].z);
+			pathTarget = new Vector3(pathPoints[pathIndex].x, _idealHeight, pathPoints[pathIndex].z);
 			
 			// Update sprite direction
 			UpdateDirection(pathTarget);

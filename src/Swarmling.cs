@@ -362,7 +362,7 @@ public class Swarmling : MonoBehaviour
 			
 			pathPoints = path.vectorPath;
 			pathIndex = 0;
-			pathTarget = new Vector3(pathPoints[pathIndex].x, 1, pathPoints[pathIndex].z);
+			pathTarget = new Vector3(pathPoints[pathIndex].x, _idealHeight, pathPoints[pathIndex].z);
 			UpdateDirection(pathTarget);
 			
 			pathActive = true;
