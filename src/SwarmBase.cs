@@ -194,11 +194,12 @@ public class SwarmBase : MonoBehaviour {
 	}
 	
 	void OnDestroy() {
-		// Returns the claimed path to the pool when the object is destroyed.
+		// Returns the claimed path to the pool and removes the path line when the object is destroyed.
 		if (path != null) {
 			path.Release(this);
 		}
 		path = null;
+		Destroy(_pathLine.vectorObject);
 	}
 	#endregion
 	
@@ -473,6 +474,7 @@ public class SwarmBase : MonoBehaviour {
 	
 	/** Callback for start path method */
 	void PathCalculated(Path points) {
+		if (_state != States.Move) return;
 		if (!points.error) {
 			// Initialize path object parameters
 			path = points;
@@ -490,7 +492,7 @@ public class SwarmBase : MonoBehaviour {
 			}
 			
 			// Update initial target
-			pathTarget = new Vector3(pathPoints[pathIndex].x, 1, pathPoints[pathIndex].z);
+			pathTarget = new Vector3(pathPoints[pathIndex].x, _idealHeight, pathPoints[pathIndex].z);
 			
 			// Update sprite direction
 			UpdateDirection(pathTarget);
