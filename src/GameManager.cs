@@ -133,6 +133,9 @@ public class GameManager : MonoBehaviour
         if (s != _state)
         {
             nextState = GameState.NULL;
+            // A death cancels a pending delayed change, such as the return to GAME after a respawn.
+            if (s == GameState.DEATH)
+                StopAllCoroutines();
             ChangeState(s);
         }
     }

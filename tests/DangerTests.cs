@@ -97,6 +97,7 @@ public class DangerTests
 		ObjectManager.Instance.SpawnEnemy(SwarmManager.Instance.SwarmCenter);
 		s.Run("wait 0.5", "tap 0 -20", "wait 2");
 		Assert.Equal(Swarm.DEATH, SwarmManager.Instance.State);
+		Assert.Equal(State.DEATH, GameManager.State);
 	}
 
 	/// <summary>
