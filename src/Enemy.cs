@@ -157,10 +157,10 @@ public class Enemy : MonoBehaviour
 		_FSM.AddState(States.Inactive, new InactiveState());
 
 		// Animation path tweaks
-		ANIM_HAIR_WALK = ANIM_HAIR_WALK_BASE + ((int)index).ToString();
-		ANIM_HAIR_CHASE_ENTRY = ANIM_HAIR_CHASE_ENTRY_BASE + ((int)index).ToString();
-		ANIM_HAIR_CHASE_IDLE = ANIM_HAIR_CHASE_IDLE_BASE + ((int)index).ToString();
-		ANIM_HAIR_CHASE_EXIT = ANIM_HAIR_CHASE_EXIT_BASE + ((int)index).ToString();
+		ANIM_HAIR_WALK = ANIM_HAIR_WALK_BASE + index.ToString();
+		ANIM_HAIR_CHASE_ENTRY = ANIM_HAIR_CHASE_ENTRY_BASE + index.ToString();
+		ANIM_HAIR_CHASE_IDLE = ANIM_HAIR_CHASE_IDLE_BASE + index.ToString();
+		ANIM_HAIR_CHASE_EXIT = ANIM_HAIR_CHASE_EXIT_BASE + index.ToString();
 
 		// Change to inactive state to create proper animation and initialize it
 		_FSM.Configure(States.Inactive, States.Inactive);
@@ -179,10 +179,10 @@ public class Enemy : MonoBehaviour
 		_zone = zone;
 
 		// Animation path tweaks
-		ANIM_HAIR_WALK = ANIM_HAIR_WALK_BASE + ((int)index).ToString();
-		ANIM_HAIR_CHASE_ENTRY = ANIM_HAIR_CHASE_ENTRY_BASE + ((int)index).ToString();
-		ANIM_HAIR_CHASE_IDLE = ANIM_HAIR_CHASE_IDLE_BASE + ((int)index).ToString();
-		ANIM_HAIR_CHASE_EXIT = ANIM_HAIR_CHASE_EXIT_BASE + ((int)index).ToString();
+		ANIM_HAIR_WALK = ANIM_HAIR_WALK_BASE + index.ToString();
+		ANIM_HAIR_CHASE_ENTRY = ANIM_HAIR_CHASE_ENTRY_BASE + index.ToString();
+		ANIM_HAIR_CHASE_IDLE = ANIM_HAIR_CHASE_IDLE_BASE + index.ToString();
+		ANIM_HAIR_CHASE_EXIT = ANIM_HAIR_CHASE_EXIT_BASE + index.ToString();
 
 		// Set to inactive
 		ChangeState(States.Inactive);
@@ -344,7 +344,7 @@ public class Enemy : MonoBehaviour
 		for(;;)
 		{
 			// Integer Random.Range excludes the maximum, so the wait is always 2 or 3 seconds.
-			yield return new WaitForSeconds((float)Random.Range(2, 4));
+			yield return new WaitForSeconds(Random.Range(2, 4));
 			animBase.Play(Random.Range(0, 2) == 0 ? ANIM_BLINK_1 : ANIM_BLINK_2);
 		}
 	}

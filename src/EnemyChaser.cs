@@ -345,7 +345,7 @@ public class EnemyChaser : MonoBehaviour
 	{
 		float inc = 0;
 		
-		inc = SPEED_INCREMENT * (float)speed;
+		inc = SPEED_INCREMENT * speed;
 		// Walk and chase speeds follow the swarm's speed; the run speed grows by 0.45 per
 		// increment. For example, inc 2 gives a run speed of 0.2 + 0.9 = 1.1.
 		_speedWalk = SwarmManager.Instance.Speed * SPEED_SWARM_FACTOR_WALK;
