@@ -357,7 +357,7 @@ public class Enemy : MonoBehaviour
 
 		switch(other.gameObject.layer)
 		{
-			case 10:	// Player Objects
+			case ObjectManager.LAYER_SWARMAREA:	// Player Objects
 				withinRangeCount++;
 				isWithinRange = true;
 				// Only the most recent player object is kept as the target; the count tracks how
@@ -365,7 +365,7 @@ public class Enemy : MonoBehaviour
 				closestObj = other.transform;
 				break;
 
-			case 9:		// Player
+			case ObjectManager.LAYER_SWARM:		// Player
 				if (isVulnerable)
 					Collect (true);
 				else
@@ -385,7 +385,7 @@ public class Enemy : MonoBehaviour
 
 		switch(other.gameObject.layer)
 		{
-			case 10:	// Player Objects
+			case ObjectManager.LAYER_SWARMAREA:	// Player Objects
 				withinRangeCount--;
 				// Counts are clamped at zero because exits can arrive after the count was reset by
 				// Spawn or an overlap recount.
@@ -493,7 +493,7 @@ public class Enemy : MonoBehaviour
 				{
 					// Trigger counts may be stale when the power time ends, so the player-object
 					// layer is rescanned to recount overlaps.
-					Collider[] nearby = Physics.OverlapSphere(_transform.position, GetComponent<SphereCollider>().radius, 1 << 10);
+					Collider[] nearby = Physics.OverlapSphere(_transform.position, GetComponent<SphereCollider>().radius, 1 << ObjectManager.LAYER_SWARMAREA);
 					if (nearby.Length > 0) { withinRangeCount = nearby.Length; isWithinRange = true; }
 					else { withinRangeCount = 0; isWithinRange = false; }
 				}
@@ -828,7 +828,7 @@ public class Enemy : MonoBehaviour
 				Owner._FSM.ChangeState(States.Walk);
 
 				// Perform overlap test to check for objects directly below / above (one level cube) and not call OnTriggerEnter
-				Collider[] objs = Physics.OverlapSphere(Owner._transform.position, .1f, (1 << 9) | (1 << 10));
+				Collider[] objs = Physics.OverlapSphere(Owner._transform.position, .1f, (1 << ObjectManager.LAYER_SWARM) | (1 << ObjectManager.LAYER_SWARMAREA));
 				foreach(Collider c in objs)
 					Owner.OnTriggerEnter(c);
 			}

@@ -222,13 +222,13 @@ public class EnemyChaser : MonoBehaviour
 
 		switch(other.gameObject.layer)
 		{
-			case 10: // detection
+			case ObjectManager.LAYER_SWARMAREA: // detection
 				withinRangeCount++;
 				isWithinRange = true;
 				closestObj = other.transform;
 				break;
-			case 9: // droppable
-				// Touching the droppable layer while vulnerable kills this enemy. Otherwise the
+			case ObjectManager.LAYER_SWARM:
+				// Touching the swarm while vulnerable kills this enemy. Otherwise the
 				// swarm dies.
 				if (isVulnerable)
 				{
@@ -250,7 +250,7 @@ public class EnemyChaser : MonoBehaviour
 
 		switch (other.gameObject.layer)
 		{
-			case 10: // detection
+			case ObjectManager.LAYER_SWARMAREA: // detection
 				withinRangeCount--;
 				// Clamped so that an exit without a counted enter cannot drive the count negative,
 				// for example after Spawn resets it while inside a detection volume.
@@ -620,7 +620,7 @@ public class EnemyChaser : MonoBehaviour
 				Owner._FSM.ChangeState(States.Walk);
 
 				// Check for object already within range.
-				Collider[] hitColliders = Physics.OverlapSphere(Owner._transform.position, 0.1f, 1024 + 512);
+				Collider[] hitColliders = Physics.OverlapSphere(Owner._transform.position, 0.1f, (1 << ObjectManager.LAYER_SWARM) | (1 << ObjectManager.LAYER_SWARMAREA));
 				foreach (Collider c in hitColliders)
 					Owner.OnTriggerEnter(c);
 			}

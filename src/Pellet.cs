@@ -249,7 +249,7 @@ public class Pellet : MonoBehaviour
 		switch(other.gameObject.layer)
 		{
 			// Pellet layer
-			case 12:
+			case ObjectManager.LAYER_PELLET:
 				Pellet p = other.GetComponent<Pellet>();
 				// Running spreads by touch. A pellet that is not yet running joins any running
 				// pellet it touches.
@@ -260,13 +260,13 @@ public class Pellet : MonoBehaviour
 				break;
 
 			// Toy layer
-			case 9:
+			case ObjectManager.LAYER_SWARM:
 				closestObj = other.transform;
 				Collect();
 				break;
 
 			// WithinRange layer, enter
-			case 10:
+			case ObjectManager.LAYER_SWARMAREA:
 				withinRangeCount++;
 				isWithinRange = true;
 				closestObj = other.transform;
@@ -285,7 +285,7 @@ public class Pellet : MonoBehaviour
 		switch(other.gameObject.layer)
 		{
 			// WithinRange layer, exit
-			case 10:
+			case ObjectManager.LAYER_SWARMAREA:
 				withinRangeCount--;
 				// The count is clamped so that extra exit events cannot leave it negative and keep
 				// the pellet marked in range.
