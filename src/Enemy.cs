@@ -554,20 +554,20 @@ public class Enemy : MonoBehaviour
 
 	private void CheckNextPointOnPath()
 	{
-		if (Vector3.SqrMagnitude(_transform.position - pathTarget) < 0.4f)
+		if (Vector3.SqrMagnitude(_transform.position - pathTarget) < ObjectManager.DIST_CLOSE)
 		{
 			pathIndex++;
 			if (pathIndex < pathPoints.Count)
 			{
 				// Y is pinned to 0.5 so movement stays on one plane whatever height the path nodes
 				// report; 0.4 squared distance is about 0.63 units of slack.
-				pathTarget = new Vector3(pathPoints[pathIndex].x, 0.5f, pathPoints[pathIndex].z);
+				pathTarget = new Vector3(pathPoints[pathIndex].x, ObjectManager.HEIGHT_ENEMY, pathPoints[pathIndex].z);
 			}
 			else
 			{
 				// Past the last point the target stays on the final node so MoveTowards keeps a
 				// valid goal until PathComplete replaces the path.
-				pathTarget = new Vector3(pathPoints[pathPoints.Count-1].x, 0.5f, pathPoints[pathPoints.Count-1].z);
+				pathTarget = new Vector3(pathPoints[pathPoints.Count-1].x, ObjectManager.HEIGHT_ENEMY, pathPoints[pathPoints.Count-1].z);
 			}
 			if (pathIndex > pathPoints.Count-1)
 			{
@@ -710,7 +710,7 @@ public class Enemy : MonoBehaviour
 				// Grab points as Vector3 for speed
 				pathPoints = path.vectorPath;
 				pathIndex = 0;
-				pathTarget = new Vector3(pathPoints[pathIndex].x, 0.5f, pathPoints[pathIndex].z);
+				pathTarget = new Vector3(pathPoints[pathIndex].x, ObjectManager.HEIGHT_ENEMY, pathPoints[pathIndex].z);
 			
 				// Flag path is now valid
 				pathActive = true;
@@ -785,7 +785,7 @@ public class Enemy : MonoBehaviour
 		Vector3 point = SwarmManager.Instance.SwarmCenter;
 		// Points within about 0.63 units of the enemy are not recorded, so the trail holds no
 		// targets it has already reached.
-		if(Vector3.SqrMagnitude(_transform.position - point) > 0.4f)
+		if(Vector3.SqrMagnitude(_transform.position - point) > ObjectManager.DIST_CLOSE)
 		{
 			chasePoints.Add(point);
 		}
@@ -1134,7 +1134,7 @@ public class Enemy : MonoBehaviour
 				Owner._transform.position = Vector3.MoveTowards(Owner._transform.position, Owner.pathTarget, step);
 
 				// Check for end of path
-				if (Vector3.SqrMagnitude(Owner._transform.position - Owner.pathTarget) < 0.4f)
+				if (Vector3.SqrMagnitude(Owner._transform.position - Owner.pathTarget) < ObjectManager.DIST_CLOSE)
 				{
 					Owner._FSM.ChangeState(States.Inactive);
 					return;

@@ -384,18 +384,18 @@ public class EnemyChaser : MonoBehaviour
 	private void CheckNextPointOnPath()
 	{
 		// 0.4 is a squared distance, so a waypoint counts as reached within about 0.63 units.
-		if (Vector3.SqrMagnitude(_transform.position - pathTarget) < 0.4f)
+		if (Vector3.SqrMagnitude(_transform.position - pathTarget) < ObjectManager.DIST_CLOSE)
 		{
 			pathIndex++;
 			if (pathIndex < pathPoints.Count)
 			{
 				// Height is pinned to 0.55, so the enemy stays level whatever height the path
 				// points have.
-				pathTarget = new Vector3(pathPoints[pathIndex].x, 0.55f, pathPoints[pathIndex].z);
+				pathTarget = new Vector3(pathPoints[pathIndex].x, ObjectManager.HEIGHT_CHASER, pathPoints[pathIndex].z);
 			}
 			else
 			{
-				pathTarget = new Vector3(pathPoints[pathPoints.Count - 1].x, 0.55f, pathPoints[pathPoints.Count - 1].z);
+				pathTarget = new Vector3(pathPoints[pathPoints.Count - 1].x, ObjectManager.HEIGHT_CHASER, pathPoints[pathPoints.Count - 1].z);
 			}
 
 			// Reached only after the last point is passed. The target above stays on the last
@@ -534,7 +534,7 @@ public class EnemyChaser : MonoBehaviour
 			path.Claim(this);
 			pathPoints = path.vectorPath;
 			pathIndex = 0;
-			pathTarget = new Vector3(pathPoints[pathIndex].x, 0.55f, pathPoints[pathIndex].z);
+			pathTarget = new Vector3(pathPoints[pathIndex].x, ObjectManager.HEIGHT_CHASER, pathPoints[pathIndex].z);
 			pathActive = true;
 		}
 		else
@@ -585,7 +585,7 @@ public class EnemyChaser : MonoBehaviour
 		Vector3 swarmPosition = SwarmManager.Instance.SwarmCenter;
 		// A point is recorded only when the swarm is more than about 0.63 units away, so a trail
 		// point is not laid on top of the enemy.
-		if (Vector3.SqrMagnitude(_transform.position - swarmPosition) > 0.4f)
+		if (Vector3.SqrMagnitude(_transform.position - swarmPosition) > ObjectManager.DIST_CLOSE)
 			chasePoints.Add(swarmPosition); 
 	}
 
@@ -911,7 +911,7 @@ public class EnemyChaser : MonoBehaviour
 			{
 				Owner._transform.position = Vector3.MoveTowards(Owner._transform.position, Owner.pathTarget, step);
 				// The same 0.63-unit reach as for path waypoints.
-				if (Vector3.SqrMagnitude(Owner._transform.position - Owner.pathTarget) < 0.4f)
+				if (Vector3.SqrMagnitude(Owner._transform.position - Owner.pathTarget) < ObjectManager.DIST_CLOSE)
 				{
 					Owner._FSM.ChangeState(States.Inactive);
 					return;

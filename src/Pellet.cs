@@ -342,7 +342,7 @@ public class Pellet : MonoBehaviour
 		_speedRun = Random.Range(SPEED_RUN_MIN, SPEED_RUN_MAX) + speedOffset;
 
 		// Ideal height (for 3d floor model)
-		_idealHeight = .4f;
+		_idealHeight = ObjectManager.HEIGHT_PELLET;
 
 		// Position
 		_transform.position = new Vector3(pos.x, SPEED_INCREMENT, pos.z);
@@ -430,7 +430,7 @@ public class Pellet : MonoBehaviour
 	private void CheckNextPointOnPath()
 	{
 		// A squared distance of .4 means the pellet is within about 0.63 units of the waypoint.
-		if((_transform.position - pathTarget).sqrMagnitude < .4f)
+		if((_transform.position - pathTarget).sqrMagnitude < ObjectManager.DIST_CLOSE)
 		{
 			// Set current position height to target position's height
 			// Thus bypassing checks limited to xz-plane offsets in our paths
@@ -452,7 +452,7 @@ public class Pellet : MonoBehaviour
 
 			// Sets ideal height based on the current z-height
 			float percCleared = (pathTarget.z + animBase.transform.localPosition.z + 50f) / 100f;
-			_idealHeight = .4f + .09f * -percCleared;
+			_idealHeight = ObjectManager.HEIGHT_PELLET + .09f * -percCleared;
 			pathTarget.y = _idealHeight;
 		
 			// This is true only after the last waypoint has been reached.
@@ -682,7 +682,7 @@ public class Pellet : MonoBehaviour
 					do
 					{
 						Owner._transform.position = Vector3.MoveTowards(Owner._transform.position, Owner.pathTarget, step);
-						if((Owner._transform.position - Owner.pathTarget).sqrMagnitude < .4f)
+						if((Owner._transform.position - Owner.pathTarget).sqrMagnitude < ObjectManager.DIST_CLOSE)
 						{
 							spawnComplete = true;
 							Owner._transform.position = Owner.pathTarget;
@@ -832,7 +832,7 @@ public class Pellet : MonoBehaviour
 			{
 				Owner._transform.position = Vector3.MoveTowards(Owner._transform.position, Owner.pathTarget, step);
 				float delta = (Owner._transform.position - Owner.pathTarget).sqrMagnitude;
-				if(delta < .4f)
+				if(delta < ObjectManager.DIST_CLOSE)
 				{
 					// Reaching the toy hides the pellet and frees it for respawn.
 					Owner._FSM.ChangeState(States.Inactive);
