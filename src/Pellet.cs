@@ -331,7 +331,7 @@ public class Pellet : MonoBehaviour
 		collider.enabled = true;
 		withinRangeCount = 0;
 		// SpawnedState moves the pellet onto this point before it starts to walk.
-		pathTarget = new Vector3(target.x, SPEED_INCREMENT, target.z);
+		pathTarget = new Vector3(target.x, 0.1f, target.z);
 
 		// Speed calcs	
 		float speedOffset = 0f;
@@ -345,7 +345,7 @@ public class Pellet : MonoBehaviour
 		_idealHeight = ObjectManager.HEIGHT_PELLET;
 
 		// Position
-		_transform.position = new Vector3(pos.x, SPEED_INCREMENT, pos.z);
+		_transform.position = new Vector3(pos.x, 0.1f, pos.z);
 
 		// Execute states
 		_FSM.ChangeState(States.Spawned);
@@ -502,9 +502,8 @@ public class Pellet : MonoBehaviour
 				Vector3 _target = closestObj ? closestObj.position : SwarmManager.Instance.SwarmCenter;
 				Vector3 processedPos = _transform.position;
 				Vector3 normTarget = (processedPos-_target).normalized;
-				// Projects a point TIME_SUICIDE (10) units directly away from the threat, used
-				// here as a distance.
-				Vector3 simPos = processedPos + normTarget * TIME_SUICIDE;
+				// Projects a point 10 units directly away from the threat.
+				Vector3 simPos = processedPos + normTarget * 10f;
 				Vector3 waypointOffset = Vector3.zero;
 				bool hitX = false;
 				bool hitZ = false;
@@ -517,7 +516,7 @@ public class Pellet : MonoBehaviour
 				{
 					if(normTarget.z > 0)
 					{
-						waypointOffset.z = Random.Range(5f, TIME_SUICIDE);
+						waypointOffset.z = Random.Range(5f, 10f);
 					}
 					else
 					{
@@ -531,7 +530,7 @@ public class Pellet : MonoBehaviour
 				{
 					if(normTarget.x > 0)
 					{
-						waypointOffset.x = Random.Range(5f, TIME_SUICIDE);
+						waypointOffset.x = Random.Range(5f, 10f);
 					}
 					else
 					{
@@ -667,7 +666,7 @@ public class Pellet : MonoBehaviour
 		{
 			Owner.UpdateState(States.Spawned);
 			spawnComplete = false;
-			walkDelay = Random.Range(SPEED_INCREMENT, 2.75f);
+			walkDelay = Random.Range(0.1f, 2.75f);
 		}
 		
 		public override void Execute()
