@@ -494,7 +494,7 @@ public class Pellet : MonoBehaviour
 			if(flee)
 			{
 				// Flees from the swarm centre with a fixed search length of 30000.
-				p = FleePath.Construct(_transform.position, SwarmManager.Instance.SwarmCenter, (int)(200f * 150f), null);
+				p = FleePath.Construct(_transform.position, SwarmManager.Instance.SwarmCenter, 30000, null);
 			}
 			// Override current path with target itself and boundary-tested variables
 			else
