@@ -431,10 +431,10 @@ public class EnemyChaser : MonoBehaviour
 						swarmPosition = closestObj.position;
 					}
 					
-					Vector3 p1 = _transform.position;
-					Vector3 p2 = (p1 - swarmPosition).normalized;
+					Vector3 origin = _transform.position;
+					Vector3 fleeDir = (origin - swarmPosition).normalized;
 					// The flee target is 10 units straight away from the threat.
-					Vector3 p3 = p1 + (p2 * 10);
+					Vector3 runPoint = origin + (fleeDir * 10);
 
 					Vector3 bounceOffset = Vector3.zero;
 					bool bounceX = false;
@@ -444,18 +444,18 @@ public class EnemyChaser : MonoBehaviour
 					Vector4 roomBounds = new Vector4(30 + ObjectManager.RoomOffset, 40, -30 + ObjectManager.RoomOffset, -40);
 					// A target past an x edge is pushed 5 to 10 units along z, in the direction
 					// already headed. The z check below does the same along x.
-					if (p3.x >= roomBounds.x || p3.x <= roomBounds.z)
+					if (runPoint.x >= roomBounds.x || runPoint.x <= roomBounds.z)
 					{
-						if (p2.z > 0)
+						if (fleeDir.z > 0)
 							bounceOffset.z = Random.Range(5.0f, 10.0f);
 						else
 							bounceOffset.z = Random.Range(-10.0f, -5.0f);
 						bounceZ = true;
 					}
 
-					if (p3.z >= roomBounds.y || p3.z <= roomBounds.w)
+					if (runPoint.z >= roomBounds.y || runPoint.z <= roomBounds.w)
 					{
-						if (p2.x > 0)
+						if (fleeDir.x > 0)
 							bounceOffset.x = Random.Range(5.0f, 10.0f);
 						else
 							bounceOffset.x = Random.Range(-10.0f, -5.0f);
@@ -467,12 +467,12 @@ public class EnemyChaser : MonoBehaviour
 					// clear.
 					if (bounceX && bounceZ)
 					{
-						if (p2.x < 0)
-							p2.x *= -1;
-						if (p2.z < 0)
-							p2.z *= -1;
+						if (fleeDir.x < 0)
+							fleeDir.x *= -1;
+						if (fleeDir.z < 0)
+							fleeDir.z *= -1;
 
-						if (p2.x < p2.z)
+						if (fleeDir.x < fleeDir.z)
 						{
 							bounceOffset.x *= -1;
 							bounceOffset.z = 0;
@@ -490,7 +490,7 @@ public class EnemyChaser : MonoBehaviour
 						pathUpdateTimer = TIME_UPDATE_PATH_RUN;
 					}
 
-					p = ABPath.Construct(_transform.position, p3 + bounceOffset);
+					p = ABPath.Construct(_transform.position, runPoint + bounceOffset);
 				}
 				break;
 			case States.Chase:

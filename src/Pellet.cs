@@ -499,11 +499,11 @@ public class Pellet : MonoBehaviour
 			// Override current path with target itself and boundary-tested variables
 			else
 			{
-				Vector3 _target = closestObj ? closestObj.position : SwarmManager.Instance.SwarmCenter;
-				Vector3 processedPos = _transform.position;
-				Vector3 normTarget = (processedPos-_target).normalized;
+				Vector3 threat = closestObj ? closestObj.position : SwarmManager.Instance.SwarmCenter;
+				Vector3 origin = _transform.position;
+				Vector3 fleeDir = (origin-threat).normalized;
 				// Projects a point 10 units directly away from the threat.
-				Vector3 simPos = processedPos + normTarget * 10f;
+				Vector3 runPoint = origin + fleeDir * 10f;
 				Vector3 waypointOffset = Vector3.zero;
 				bool hitX = false;
 				bool hitZ = false;
@@ -512,9 +512,9 @@ public class Pellet : MonoBehaviour
 				Vector4 bounds = new Vector4(30f + ObjectManager.RoomOffset, 40f, -30f + ObjectManager.RoomOffset, -40f);
 				// Leaving through an x edge is steered by a z offset of 5 to 10 units, keeping its
 				// sign from the flee direction.
-				if(simPos.x >= bounds.x || simPos.x <= bounds.z)
+				if(runPoint.x >= bounds.x || runPoint.x <= bounds.z)
 				{
-					if(normTarget.z > 0)
+					if(fleeDir.z > 0)
 					{
 						waypointOffset.z = Random.Range(5f, 10f);
 					}
@@ -526,9 +526,9 @@ public class Pellet : MonoBehaviour
 				}
 
 				// Leaving through a z edge is steered by an x offset in the same way.
-				if(simPos.z >= bounds.y || simPos.z <= bounds.w)
+				if(runPoint.z >= bounds.y || runPoint.z <= bounds.w)
 				{
-					if(normTarget.x > 0)
+					if(fleeDir.x > 0)
 					{
 						waypointOffset.x = Random.Range(5f, 10f);
 					}
@@ -542,7 +542,7 @@ public class Pellet : MonoBehaviour
 				// Hit x and z axis => bounce back
 				if(hitX && hitZ)
 				{
-					if(Mathf.Abs(normTarget.x) < Mathf.Abs(normTarget.z))
+					if(Mathf.Abs(fleeDir.x) < Mathf.Abs(fleeDir.z))
 					{
 						waypointOffset.x *= -1;
 						waypointOffset.z = 0;
@@ -561,7 +561,7 @@ public class Pellet : MonoBehaviour
 				}
 
 				// Variable override
-				p = ABPath.Construct(_transform.position, simPos + waypointOffset, null);
+				p = ABPath.Construct(_transform.position, runPoint + waypointOffset, null);
 			}
 		}
 		
