@@ -541,8 +541,8 @@ public class Enemy : MonoBehaviour
 				_transform.position = Vector3.MoveTowards(_transform.position, pathTarget, step);
 				CheckNextPointOnPath();
 				// step drops by one whole unit per pass, so the loop moves more than once only
-				// when a frame's step exceeds 1; at 60 fixed steps a second that takes a speed
-				// above 60.
+				// when a frame's step exceeds 1; at 50 fixed steps a second that takes a speed
+				// above 50.
 				step--;
 			}
 			else

@@ -802,7 +802,7 @@ public class EnemyChaser : MonoBehaviour
 				chaseTimer -= Time.fixedDeltaTime;
 				if (chaseTimer <= 0)
 				{
-					// Add second point after timer delay
+					// Add first point after timer delay
 					chaseDelay = false;
 					
 					Owner.PathChasePoint();
