@@ -291,7 +291,7 @@ public class Bonus : MonoBehaviour
 		// practice.
 		case States.Idle:
 		case States.Decay:
-			if(other.gameObject.layer == 9 /*hard code player layer?*/)
+			if(other.gameObject.layer == ObjectManager.LAYER_SWARM)
 			{
 				Collect();
 			}
