@@ -321,9 +321,7 @@ public class SwarmBase : MonoBehaviour {
 	private IEnumerator ReviveAudio() {
 		// Play wake audio
 		AudioManager.Instance.PlayGlobberIceTapAudio();
-		// Reuses SPEED_INCREMENT (0.75) as the delay in seconds between the tap and break sounds;
-		// changing the speed constant changes this timing.
-		yield return new WaitForSeconds(SPEED_INCREMENT);
+		yield return new WaitForSeconds(0.75f);
 		AudioManager.Instance.PlayGlobberIceBreakAudio();
 	}
 	
@@ -520,7 +518,7 @@ public class SwarmBase : MonoBehaviour {
 			if (SwarmManager.Instance.Exiting) {
 				// Translate swarm into wall - short circuit pathing
 				pathTarget = _transform.position;
-				pathTarget.y = SPEED_DECREMENT_MIN;
+				pathTarget.y = 0.05f;
 				_transform.position = pathTarget;
 				
 				// Activate transition on swarm base and enter transition state
