@@ -306,8 +306,8 @@ public class Swarmling : MonoBehaviour
 	private void CheckNextPointOnPath()
 	{
 		
-		// Reuses SCALE_BASE (0.4) as a squared arrival radius, which is about 0.63 units.
-		if(Vector3.SqrMagnitude(_transform.position - pathTarget) < SCALE_BASE)
+		// The arrival radius is squared: 0.4 is about 0.63 units.
+		if(Vector3.SqrMagnitude(_transform.position - pathTarget) < 0.4f)
 		{
 			pathIndex++;
 			
@@ -505,7 +505,7 @@ public class Swarmling : MonoBehaviour
 			Vector3 swarmPos = SwarmManager.Instance.SwarmCenter;
 			float swarmDist = (Owner._transform.position - swarmPos).sqrMagnitude;
 			
-			if(swarmDist <= SCALE_BASE)
+			if(swarmDist <= 0.4f)
 			{
 				Owner.PathComplete();
 				return true;
