@@ -465,8 +465,7 @@ public class SwarmBase : MonoBehaviour {
 		
 		// Regenerate path
 		pathUpdateTimer = 0.5f;
-		Path p = null;
-		p = ABPath.Construct(_transform.position, desiredTarget);
+		Path p = ABPath.Construct(_transform.position, desiredTarget);
 		_seeker.StartPath(p, PathCalculated);
 	}
 	
