@@ -431,7 +431,7 @@ public class SwarmBase : MonoBehaviour {
 	 * and updates the pathIndex and pathTarget accordingly */
 	void CheckNextPointOnPath() {
 		// Reach threshold is squared: within about 0.63 units the point counts as reached.
-		if (Vector3.SqrMagnitude(_transform.position - pathTarget) < 0.4f) {
+		if (Vector3.SqrMagnitude(_transform.position - pathTarget) < ObjectManager.DIST_CLOSE) {
 			// Advance indicies
 			pathIndex++;
 			
@@ -651,7 +651,7 @@ public class SwarmBase : MonoBehaviour {
 			do {
 				Owner._transform.position = Vector3.MoveTowards(Owner._transform.position, Owner.pathTarget, vd);
 				// Same 0.4 squared reach threshold as normal path following.
-				if (Vector3.SqrMagnitude(Owner._transform.position - Owner.pathTarget) < 0.4f) {
+				if (Vector3.SqrMagnitude(Owner._transform.position - Owner.pathTarget) < ObjectManager.DIST_CLOSE) {
 					// The first arrival is at the exit: the room change is requested and the body
 					// is moved to the transition point. The second arrival, at the enter target,
 					// ends the transition through PathComplete.

@@ -307,7 +307,7 @@ public class Swarmling : MonoBehaviour
 	{
 		
 		// The arrival radius is squared: 0.4 is about 0.63 units.
-		if(Vector3.SqrMagnitude(_transform.position - pathTarget) < 0.4f)
+		if(Vector3.SqrMagnitude(_transform.position - pathTarget) < ObjectManager.DIST_CLOSE)
 		{
 			pathIndex++;
 			
@@ -505,7 +505,7 @@ public class Swarmling : MonoBehaviour
 			Vector3 swarmPos = SwarmManager.Instance.SwarmCenter;
 			float swarmDist = (Owner._transform.position - swarmPos).sqrMagnitude;
 			
-			if(swarmDist <= 0.4f)
+			if(swarmDist <= ObjectManager.DIST_CLOSE)
 			{
 				Owner.PathComplete();
 				return true;
