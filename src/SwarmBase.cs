@@ -107,7 +107,7 @@ public class SwarmBase : MonoBehaviour {
 		
 		// Initialize paramaters
 		desiredTarget = pos;
-		_idealHeight = 0.6f;
+		_idealHeight = ObjectManager.HEIGHT_SWARM;
 		_transform.position = new Vector3(pos.x, _idealHeight, pos.z);
 		
 		// Initialize members

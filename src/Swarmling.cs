@@ -82,7 +82,7 @@ public class Swarmling : MonoBehaviour
 		
 		// Each helper gets a slightly different height (0.6, 0.61 and so on) so their sprites do
 		// not share a depth.
-		_idealHeight = 0.6f + (0.01f*_atomNumber);
+		_idealHeight = ObjectManager.HEIGHT_SWARM + (0.01f*_atomNumber);
 		_transform.position = new Vector3(pos.x, _idealHeight, pos.z);
 		
 		animBase.SetBoneColor(BONE_BODY, color, 1.0f);
