@@ -107,7 +107,7 @@ public class SwarmBase : MonoBehaviour {
 		
 		// Initialize paramaters
 		desiredTarget = pos;
-		_idealHeight = 0.6f;
+		_idealHeight = ObjectManager.HEIGHT_SWARM;
 		_transform.position = new Vector3(pos.x, _idealHeight, pos.z);
 		
 		// Initialize members
@@ -321,9 +321,7 @@ public class SwarmBase : MonoBehaviour {
 	private IEnumerator ReviveAudio() {
 		// Play wake audio
 		AudioManager.Instance.PlayGlobberIceTapAudio();
-		// Reuses SPEED_INCREMENT (0.75) as the delay in seconds between the tap and break sounds;
-		// changing the speed constant changes this timing.
-		yield return new WaitForSeconds(SPEED_INCREMENT);
+		yield return new WaitForSeconds(0.75f);
 		AudioManager.Instance.PlayGlobberIceBreakAudio();
 	}
 	
@@ -433,7 +431,7 @@ public class SwarmBase : MonoBehaviour {
 	 * and updates the pathIndex and pathTarget accordingly */
 	void CheckNextPointOnPath() {
 		// Reach threshold is squared: within about 0.63 units the point counts as reached.
-		if (Vector3.SqrMagnitude(_transform.position - pathTarget) < 0.4f) {
+		if (Vector3.SqrMagnitude(_transform.position - pathTarget) < ObjectManager.DIST_CLOSE) {
 			// Advance indicies
 			pathIndex++;
 			
@@ -467,8 +465,7 @@ public class SwarmBase : MonoBehaviour {
 		
 		// Regenerate path
 		pathUpdateTimer = 0.5f;
-		Path p = null;
-		p = ABPath.Construct(_transform.position, desiredTarget);
+		Path p = ABPath.Construct(_transform.position, desiredTarget);
 		_seeker.StartPath(p, PathCalculated);
 	}
 	
@@ -520,7 +517,7 @@ public class SwarmBase : MonoBehaviour {
 			if (SwarmManager.Instance.Exiting) {
 				// Translate swarm into wall - short circuit pathing
 				pathTarget = _transform.position;
-				pathTarget.y = SPEED_DECREMENT_MIN;
+				pathTarget.y = 0.05f;
 				_transform.position = pathTarget;
 				
 				// Activate transition on swarm base and enter transition state
@@ -654,7 +651,7 @@ public class SwarmBase : MonoBehaviour {
 			do {
 				Owner._transform.position = Vector3.MoveTowards(Owner._transform.position, Owner.pathTarget, vd);
 				// Same 0.4 squared reach threshold as normal path following.
-				if (Vector3.SqrMagnitude(Owner._transform.position - Owner.pathTarget) < 0.4f) {
+				if (Vector3.SqrMagnitude(Owner._transform.position - Owner.pathTarget) < ObjectManager.DIST_CLOSE) {
 					// The first arrival is at the exit: the room change is requested and the body
 					// is moved to the transition point. The second arrival, at the enter target,
 					// ends the transition through PathComplete.

@@ -82,7 +82,7 @@ public class Swarmling : MonoBehaviour
 		
 		// Each helper gets a slightly different height (0.6, 0.61 and so on) so their sprites do
 		// not share a depth.
-		_idealHeight = 0.6f + (0.01f*_atomNumber);
+		_idealHeight = ObjectManager.HEIGHT_SWARM + (0.01f*_atomNumber);
 		_transform.position = new Vector3(pos.x, _idealHeight, pos.z);
 		
 		animBase.SetBoneColor(BONE_BODY, color, 1.0f);
@@ -306,8 +306,8 @@ public class Swarmling : MonoBehaviour
 	private void CheckNextPointOnPath()
 	{
 		
-		// Reuses SCALE_BASE (0.4) as a squared arrival radius, which is about 0.63 units.
-		if(Vector3.SqrMagnitude(_transform.position - pathTarget) < SCALE_BASE)
+		// The arrival radius is squared: 0.4 is about 0.63 units.
+		if(Vector3.SqrMagnitude(_transform.position - pathTarget) < ObjectManager.DIST_CLOSE)
 		{
 			pathIndex++;
 			
@@ -505,7 +505,7 @@ public class Swarmling : MonoBehaviour
 			Vector3 swarmPos = SwarmManager.Instance.SwarmCenter;
 			float swarmDist = (Owner._transform.position - swarmPos).sqrMagnitude;
 			
-			if(swarmDist <= SCALE_BASE)
+			if(swarmDist <= ObjectManager.DIST_CLOSE)
 			{
 				Owner.PathComplete();
 				return true;
