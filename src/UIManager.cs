@@ -65,7 +65,7 @@ public class UIManager : MonoBehaviour
 		PlayerSaveData.OnAdsDisabled += OnAdsDisabled;
 		
 		// Disable screen fading
-		Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 	}
 
 	void Start()
