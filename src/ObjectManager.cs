@@ -630,7 +630,7 @@ public class ObjectManager : MonoBehaviour
                     _roomMaxEnemies = Mathf.Min(2 + 1 * _currentRoom.RoomCount, _cachedEnemies.Length);
                     // The decrement is applied twice, so each multiplier step takes off 0.01
                     // seconds; the floor is 3 seconds.
-                    _enemyRespawn = Mathf.Max(3, TIME_ENEMY_RESPAWN - TIME_ENEMY_RESPAWN_DECREMENT * ScoreManager.Multiplier * TIME_ENEMY_RESPAWN_DECREMENT);
+                    _enemyRespawn = Mathf.Max(TIME_ENEMY_RESPAWN_MIN, TIME_ENEMY_RESPAWN - TIME_ENEMY_RESPAWN_DECREMENT * ScoreManager.Multiplier * TIME_ENEMY_RESPAWN_DECREMENT);
                     // Delays the chaser by one respawn per unused enemy slot, minus one. For
                     // example, with 3 max enemies: 10 + (5 - 3 - 1) * respawn.
                     _roomChaserTime += ((ENEMY_MAX - _roomMaxEnemies) - 1) * _enemyRespawn;
@@ -641,7 +641,7 @@ public class ObjectManager : MonoBehaviour
                     roomTypeIndex = 3;
                     speedScale = 0.75f;
                     _roomMaxEnemies = Mathf.Min(1 + 1 * _currentRoom.RoomCount, _cachedEnemies.Length);
-                    _enemyRespawn = Mathf.Max(3, TIME_ENEMY_RESPAWN - TIME_ENEMY_RESPAWN_DECREMENT * ScoreManager.Multiplier * 0.125f);
+                    _enemyRespawn = Mathf.Max(TIME_ENEMY_RESPAWN_MIN, TIME_ENEMY_RESPAWN - TIME_ENEMY_RESPAWN_DECREMENT * ScoreManager.Multiplier * 0.125f);
                     _roomChaserTime = 1f;
                     break;
                 }
@@ -655,7 +655,7 @@ public class ObjectManager : MonoBehaviour
                 }
             default:
                 {
-                    _enemyRespawn = Mathf.Max(3, TIME_ENEMY_RESPAWN - TIME_ENEMY_RESPAWN_DECREMENT * ScoreManager.Multiplier * 0.125f);
+                    _enemyRespawn = Mathf.Max(TIME_ENEMY_RESPAWN_MIN, TIME_ENEMY_RESPAWN - TIME_ENEMY_RESPAWN_DECREMENT * ScoreManager.Multiplier * 0.125f);
                     break;
                 }
         }
