@@ -226,7 +226,7 @@ public class ScoreManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Returns counts, not points; r is the number of rooms left.
+    /// Returns counts, not points; r is the number of rooms entered.
     /// </summary>
     public void GetStats(out int p, out int e, out int c, out int r)
     {
@@ -306,8 +306,8 @@ public class ScoreManager : MonoBehaviour
                 // the session.
                 _gameStarted = true;
                 ResetVariables();
-                // The UI gets the reset values through messages with Reset set, so displays clear
-                // rather than add.
+                // The UI gets the reset values through messages; Reset on the multiplier and retry
+                // messages keeps the UI's Multiplier and Retry animations from playing.
                 MessageRouter.Instance.SendMessage(new ScoreIncreaseMessage(_score, 0, Vector3.zero));
                 MessageRouter.Instance.SendMessage(new MultiplierIncreaseMessage(_multiplier, true));
                 MessageRouter.Instance.SendMessage(new RetryIncreaseMessage(GameManager.Instance.SaveData.Retries, true));
