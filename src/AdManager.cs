@@ -119,7 +119,7 @@ public class AdManager : MonoBehaviour
 	#region IMPLEMENTATION - AdColony
 	public static void AttemptShowAd(CBLocation tag, bool video = false)
 	{
-		if(GameManager.Instance.SaveData.GetStat(15) < AD_GAMES_TOTAL)
+		if(GameManager.Instance.SaveData.GetStat((int)PlayerSaveData.StatType.GamesPlayed) < AD_GAMES_TOTAL)
 		{
 			Debug.Log("MORE GAMES NEED TO BE COMPLETED BEFORE ADS SHOW UP!");
 			return;

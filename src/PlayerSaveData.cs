@@ -92,8 +92,8 @@ public class PlayerSaveData
 	// =============================================
 	#region Enums
 	/// <summary>
-	/// Values run 0..N-1 (PanelStats casts row indexes back); AdManager reads index 15 as the number
-	/// of games played. The localized name of each is "Stat" + its name.
+	/// Values run 0..N-1 (PanelStats casts row indexes back). The localized name of each is
+	/// "Stat" + its name.
 	/// </summary>
 	public enum StatType
 	{
