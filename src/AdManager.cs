@@ -150,9 +150,7 @@ public class AdManager : MonoBehaviour
 
 	public static void ShowAd_AdColonyVideo()
 	{
-		string zone = null;
-		
-		zone = ADC_ZONEID_AND;
+		string zone = ADC_ZONEID_AND;
 		
 		if(AdColony.IsVideoAvailable())
 		{
@@ -181,9 +179,7 @@ public class AdManager : MonoBehaviour
 	
 	public static void ShowAd_AdColonyVideoOffer(bool prePopup, bool postPopup)
 	{
-		string zone = null;
-		
-		zone = ADC_ZONEID_AND;
+		string zone = ADC_ZONEID_AND;
 		
 		if(AdColony.IsV4VCAvailable(zone))
 		{
