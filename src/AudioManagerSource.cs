@@ -32,7 +32,7 @@ public class AudioManagerSource : MonoBehaviour {
 	private float currentClipVolume;
 
 	//called from all other classes needing to play sound
-	public void PlayAudio(AudioClip clipName, float volume, bool loop, float pitch, float fadeIn, float fadeOut, float prevFadeOut, float delay = 0.0f) {
+	public void PlayAudio(AudioClip clip, float volume, bool loop, float pitch, float fadeIn, float fadeOut, float prevFadeOut, float delay = 0.0f) {
 		// Each call while the source plays adds 0.03 s more delay, e.g. the third chained call
 		// waits 0.09 s before replacing the clip.
 		if (!Mute){
@@ -43,17 +43,17 @@ public class AudioManagerSource : MonoBehaviour {
 			} else {
 				numChain = 0;
 			}		
-			StartCoroutine(QueueAudio(clipName, volume, loop, pitch, fadeIn, fadeOut, prevFadeOut, delay));
+			StartCoroutine(QueueAudio(clip, volume, loop, pitch, fadeIn, fadeOut, prevFadeOut, delay));
 		} else {
 			currentClipVolume = volume;
 			// When muted, the clip still queues at volume 0 so it is in place if unmuted later.
-			StartCoroutine(QueueAudio(clipName, 0, loop, pitch, fadeIn, fadeOut, prevFadeOut, delay));
+			StartCoroutine(QueueAudio(clip, 0, loop, pitch, fadeIn, fadeOut, prevFadeOut, delay));
 		}
 	}
 
-	public void PlayImmediateAudio(AudioClip clipName, float volume, bool loop, float pitch) {	
+	public void PlayImmediateAudio(AudioClip clip, float volume, bool loop, float pitch) {	
 		currentClipVolume = volume;
-		audioSource.clip = clipName;
+		audioSource.clip = clip;
 		audioSource.loop = loop;
 		audioSource.pitch = pitch;
 		audioSource.volume = _mute ? 0 : volume;
@@ -70,7 +70,7 @@ public class AudioManagerSource : MonoBehaviour {
 	private float chainIncrease = 0.03f;
 
 	
-	IEnumerator QueueAudio(AudioClip clipName, float volume, bool loop, float pitch, float fadeIn, float fadeOut, float prevFadeOut, float delay){		
+	IEnumerator QueueAudio(AudioClip clip, float volume, bool loop, float pitch, float fadeIn, float fadeOut, float prevFadeOut, float delay){		
 		
 		if (delay > 0){
 			yield return new WaitForSeconds(delay);
@@ -92,7 +92,6 @@ public class AudioManagerSource : MonoBehaviour {
 			audioSource.Stop();
 		}
 		
-		AudioClip clip = clipName;
 		if (clip != null){
 			
 			//set source properties
