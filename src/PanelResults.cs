@@ -64,9 +64,9 @@ public class PanelResults : MonoBehaviour
 		
 		endgameObjects.SetActive(false);
 		
-		GetComponent<UIPanel>().alpha = (float)0;
+		GetComponent<UIPanel>().alpha = 0f;
 		gameObject.SetActive(true);
-		spriteReward.alpha = (float)0;
+		spriteReward.alpha = 0f;
 
 		labelReward.text = string.Empty;
 
@@ -138,8 +138,8 @@ public class PanelResults : MonoBehaviour
 		// experience. A score of 0 skips the loop below entirely.
 		float expGained = (float)ScoreManager.Score / 1000;
 		float expAdd = 0;
-		float expCurrent = (float)saveData.Experience;
-		float expThreshold = (float)saveData.ExperienceThreshold;
+		float expCurrent = saveData.Experience;
+		float expThreshold = saveData.ExperienceThreshold;
 		
 		// The panel stays at alpha 0 until this entry animation has run for half a second.
 		animBase.Play("Experience_Entry", PlayMode.StopAll);
@@ -192,9 +192,9 @@ public class PanelResults : MonoBehaviour
 				expAdd = 0;
 				// Re-read after the level-up so the next segment fills against the threshold now
 				// stored in save data.
-				expThreshold = (float)saveData.ExperienceThreshold;
+				expThreshold = saveData.ExperienceThreshold;
 				
-				spriteReward.alpha = (float)1;
+				spriteReward.alpha = 1f;
 				labelLevel.text = "Level " + saveData.Level;
 				labelReward.text = "+ " + retriesGained;
 				
