@@ -74,7 +74,6 @@ public class PanelResults : MonoBehaviour
 		AdManager.CacheAd_ChartboostAd(CBLocation.OnMenuResults);
 		AdManager.CacheAd_ChartboostAd(CBLocation.Default);
 
-		// Started by name so the string-based coroutine calls elsewhere in this class can find it.
 		StartCoroutine("DisplayExperience");
 	}
 	
@@ -157,8 +156,8 @@ public class PanelResults : MonoBehaviour
 		StartCoroutine("FeedGlobber");
 		while (expAdd < expGained)
 		{
-			// Adds half of the remaining gain per second, so each segment of the bar takes about
-			// two seconds whatever the score.
+			// Adds half of the remaining gain per second, so each segment of the bar takes at most
+			// about two seconds whatever the score.
 			expAdd += expGained * Time.deltaTime * 0.5f; // x2 For feeding time
 			sliderExperience.value = (expCurrent + expAdd) / expThreshold;
 			
