@@ -343,11 +343,11 @@ public class PanelEndgame : MonoBehaviour
             else
             {
                 int newRand = -1;
-                do { newRand = Random.Range(0, PRIZE_GROUPS.Count - 1); } while (newRand == rand && newRand != 5);
+                do { newRand = Random.Range(0, PRIZE_GROUPS.Count - 1); } while (newRand == rand && newRand != (int)PrizeType.BUST);
                 rand = newRand;
             }
 
-            animBase.Play("Monitor_0" + (count + 2) + (rand != 5 ? "_Green" : "_Red"));
+            animBase.Play("Monitor_0" + (count + 2) + (rand != (int)PrizeType.BUST ? "_Green" : "_Red"));
 
             sprite.spriteName = PRIZE_GROUPS[rand].RandomIcon;
             sprite.MakePixelPerfect();
