@@ -60,8 +60,8 @@ public class PanelOptions : MonoBehaviour {
 	public void OnButton_ToggleSFX_Press()		{	spriteSFX.color = (AudioManager.Instance.MuteSFX)? Color.white:Color.black;	}
 	public void OnButton_ToggleSFX_Release()	{	spriteSFX.color = Color.white;	}
 	public void OnButton_ToggleSFX(){
-		// Mute with true toggles the setting; its result is the new muted state, so volume is true
-		// when sound is now on.
+		// Mute toggles the setting and, given true, saves it; its result is the new muted state, so
+		// volume is true when sound is now on.
 		bool volume = !AudioManager.Instance.Mute(AudioManager.VolumeType.SFX, true);
 
 		//really the audio should be able to play at zero volume and still play that fucking animation, omg

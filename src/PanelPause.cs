@@ -43,7 +43,7 @@ public class PanelPause : MonoBehaviour {
 	public void OnButton_ToggleSFX_Press()		{	spriteSFX.color = (AudioManager.Instance.MuteSFX)? Color.white:Color.black;	}
 	public void OnButton_ToggleSFX_Release()	{	spriteSFX.color = Color.white;	}
 	public void OnButton_ToggleSFX(){
-		// Mute with true toggles; volume is true when SFX is now audible.
+		// Mute toggles and, given true, saves; volume is true when SFX is now audible.
 		bool volume = !AudioManager.Instance.Mute(AudioManager.VolumeType.SFX, true);
 
 		//really the audio should be able to play at zero volume and still play that fucking animation, omg
