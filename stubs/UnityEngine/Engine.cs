@@ -353,7 +353,7 @@ namespace UnityEngine
 			}
 		}
 
-		// A new component on go (not during Instantiate's copying).
+		// A behaviour just added to its GameObject by AddComponent (not during Instantiate's copying).
 		internal static void Added(MonoBehaviour b)
 		{
 			if (building > 0)
