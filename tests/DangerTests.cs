@@ -5,7 +5,7 @@ using Xunit;
 using State = GameManager.GameState;
 using Swarm = SwarmManager.SwarmState;
 
-/// <summary>Enemies and the chaser, the power-up, death and retry (design.md jobs 7-9).</summary>
+/// <summary>Enemies and the chaser, the power-up, death and retry.</summary>
 public class DangerTests
 {
 	/// <summary>Steps frame by frame until the condition holds, or fails after the given seconds.</summary>
@@ -32,7 +32,7 @@ public class DangerTests
 	}
 
 	[Fact]
-	public void Job7_EnemyChasesAndCatchesTheGlobber()
+	public void EnemyChasesAndCatchesTheGlobber()
 	{
 		GameSession s = new GameSession();
 		s.ToGame();
@@ -50,7 +50,7 @@ public class DangerTests
 	}
 
 	[Fact]
-	public void Job8_PowerPelletEatenStartsTheSwarm()
+	public void PowerPelletEatenStartsTheSwarm()
 	{
 		GameSession s = new GameSession();
 		s.ToGame();
@@ -77,7 +77,7 @@ public class DangerTests
 	}
 
 	[Fact]
-	public void Job9_RetrySpendsHammersAndThreeTapsBreakTheIce()
+	public void RetrySpendsHammersAndThreeTapsBreakTheIce()
 	{
 		GameSession s = Caught();
 		s.Run("wait 1");

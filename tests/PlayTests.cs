@@ -7,7 +7,7 @@ using Welderix.Util;
 using Xunit;
 using State = GameManager.GameState;
 
-/// <summary>Start, steering, pellets, bonuses, patterns and rooms (jobs 2-6).</summary>
+/// <summary>Start, steering, pellets, bonuses, patterns and rooms.</summary>
 public class PlayTests
 {
 	static Vector3 Body { get { return UnityEngine.Object.FindObjectsOfType<SwarmBase>()[0].transform.position; } }
@@ -85,7 +85,7 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void Job2_StartGoesThroughPregameIntoTheFirstRoom()
+	public void StartGoesThroughPregameIntoTheFirstRoom()
 	{
 		GameSession s = new GameSession();
 		s.ToMenu();
@@ -115,7 +115,7 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void Job3_TapOnTheFloorWalksTheGlobberThere()
+	public void TapOnTheFloorWalksTheGlobberThere()
 	{
 		GameSession s = Play();
 		Vector3 start = Body;
@@ -129,7 +129,7 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void Job4_PelletsSpawnFromTilesWalkFleeAndAreEaten()
+	public void PelletsSpawnFromTilesWalkFleeAndAreEaten()
 	{
 		GameSession s = Play();
 		s.Run("wait 1.5");
@@ -155,7 +155,7 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void Job5_BonusesRaiseTheMultiplierAndAddAHammer()
+	public void BonusesRaiseTheMultiplierAndAddAHammer()
 	{
 		GameSession s = Play();
 		EatUntil(s, () => Eaten() >= 10, 40);
@@ -178,7 +178,7 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void Job6_ClearedPatternsOpenTheDoorsToTheNextRoom()
+	public void ClearedPatternsOpenTheDoorsToTheNextRoom()
 	{
 		GameSession s = Play();
 		EatUntil(s, () => RoomManager.Complete, 90);

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs 10, 11, 13 (stats), 17: endgame prize, results and levels, lifetime stats, the save.
+/// Endgame prize, results and levels, lifetime stats, the save.
 /// </summary>
 public class ProgressTests
 {
@@ -37,7 +37,7 @@ public class ProgressTests
 	}
 
 	[Fact]
-	public void Job10_PrizeIsDrawnStatsSavedAndEndShown()
+	public void PrizeIsDrawnStatsSavedAndEndShown()
 	{
 		GameSession s = new GameSession();
 		s.ToGame();
@@ -64,7 +64,7 @@ public class ProgressTests
 	}
 
 	[Fact]
-	public void Job11_ResultsLevelUpAndStatsThenMenu()
+	public void ResultsLevelUpAndStatsThenMenu()
 	{
 		GameSession s = new GameSession();
 		s.ToGame();
@@ -89,7 +89,7 @@ public class ProgressTests
 	}
 
 	[Fact]
-	public void Job13_OptionsStatsShowLifetimeRowsFromTheSave()
+	public void OptionsStatsShowLifetimeRowsFromTheSave()
 	{
 		GameSession s = new GameSession();
 		s.ToMenu();
@@ -106,7 +106,7 @@ public class ProgressTests
 	}
 
 	[Fact]
-	public void Job17_SaveKeepsProgressAcrossRunsAndAchievementsAreOnlyTried()
+	public void SaveKeepsProgressAcrossRunsAndAchievementsAreOnlyTried()
 	{
 		GameSession first = new GameSession();
 		first.ToGame();

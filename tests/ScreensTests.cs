@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using State = GameManager.GameState;
 
-/// <summary>Pause, options, store, and the ad, analytics and audio services (jobs 12, 13, 14, 18).</summary>
+/// <summary>Pause, options, store, and the ad, analytics and audio services.</summary>
 public class ScreensTests
 {
 	static UIManager UI { get { return UIManager.Instance; } }
@@ -30,7 +30,7 @@ public class ScreensTests
 	}
 
 	[Fact]
-	public void Job12_PauseButtons()
+	public void PauseButtons()
 	{
 		GameSession s = new GameSession();
 		s.ToGame();
@@ -68,7 +68,7 @@ public class ScreensTests
 	}
 
 	[Fact]
-	public void Job13_Options()
+	public void Options()
 	{
 		GameSession s = new GameSession();
 		s.ToMenu();
@@ -91,7 +91,7 @@ public class ScreensTests
 	}
 
 	[Fact]
-	public void Job14_StoreRefusesAndReturns()
+	public void StoreRefusesAndReturns()
 	{
 		GameSession s = new GameSession();
 		s.ToMenu();
@@ -129,7 +129,7 @@ public class ScreensTests
 	}
 
 	[Fact]
-	public void Job18_ServicesAndAudio()
+	public void ServicesAndAudio()
 	{
 		GameSession s = null;
 		string log = GameSession.Log(() =>

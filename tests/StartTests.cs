@@ -6,7 +6,7 @@ using Welderix.Util;
 using Xunit;
 using State = GameManager.GameState;
 
-/// <summary>Jobs 1, 15, 16: start, load screen, sign-in, first-run tutorial, menu dialogue, quit.</summary>
+/// <summary>Start, load screen, sign-in, first-run tutorial, menu dialogue, quit.</summary>
 public class StartTests
 {
 	static UIManager UI { get { return UIManager.Instance; } }
@@ -45,7 +45,7 @@ public class StartTests
 	}
 
 	[Fact]
-	public void Job01_LoadScreenSignInTutorialThenMenuAndSecondRunSkipsTutorial()
+	public void LoadScreenSignInTutorialThenMenuAndSecondRunSkipsTutorial()
 	{
 		GameSession s = new GameSession();
 		s.WaitFor(State.INTRO, 2);
@@ -92,7 +92,7 @@ public class StartTests
 	}
 
 	[Fact]
-	public void Job15_MenuCharactersSpeakEnterLinesThenIdleLines()
+	public void MenuCharactersSpeakEnterLinesThenIdleLines()
 	{
 		GameSession s = new GameSession();
 		s.ToMenu();
@@ -103,7 +103,7 @@ public class StartTests
 	}
 
 	[Fact]
-	public void Job16_BackOnMenuAsksToQuitThenQuits()
+	public void BackOnMenuAsksToQuitThenQuits()
 	{
 		GameSession s = new GameSession();
 		s.ToMenu();
