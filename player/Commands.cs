@@ -188,7 +188,7 @@ public class Commands
 		return refusal;
 	}
 
-	/// <summary>What the screen shows, one item a line (design.md's `look` format).</summary>
+	/// <summary>What the screen shows, one item a line (the README's `look` format).</summary>
 	static string Look()
 	{
 		List<string> lines = new List<string>();
