@@ -34,51 +34,51 @@ public class Commands
 		return output.ToString();
 	}
 
-	string Run(string[] w)
+	string Run(string[] words)
 	{
-		switch (w[0])
+		switch (words[0])
 		{
 			case "wait":
-				if (w.Length < 2)
+				if (words.Length < 2)
 				{
 					return "refused: wait <seconds>";
 				}
-				Wait(Number(w[1]));
+				Wait(Number(words[1]));
 				return null;
 			case "tap":
-				if (w.Length < 3)
+				if (words.Length < 3)
 				{
 					return "refused: tap <x> <z>";
 				}
-				return Tap(new Vector3(Number(w[1]), 0, Number(w[2])));
+				return Tap(new Vector3(Number(words[1]), 0, Number(words[2])));
 			case "door":
-				int dir = w.Length < 2 ? -1 : Array.IndexOf(DoorNames, w[1]);
+				int dir = words.Length < 2 ? -1 : Array.IndexOf(DoorNames, words[1]);
 				if (dir < 0)
 				{
 					return "refused: door up|left|down|right";
 				}
 				return Tap(RoomManager.Instance.doors[dir].transform.position);
 			case "key":
-				if (w.Length < 2 || (w[1] != "escape" && w[1] != "a"))
+				if (words.Length < 2 || (words[1] != "escape" && words[1] != "a"))
 				{
 					return "refused: key escape|a";
 				}
-				Engine.PressKey(w[1] == "escape" ? KeyCode.Escape : KeyCode.A);
+				Engine.PressKey(words[1] == "escape" ? KeyCode.Escape : KeyCode.A);
 				Engine.Step();
 				return null;
 			case "press":
-				int dot = w.Length < 2 ? -1 : w[1].LastIndexOf('.');
+				int dot = words.Length < 2 ? -1 : words[1].LastIndexOf('.');
 				if (dot <= 0)
 				{
 					return "refused: press <Target>.<Method>";
 				}
-				return Press(w[1].Substring(0, dot), w[1].Substring(dot + 1));
+				return Press(words[1].Substring(0, dot), words[1].Substring(dot + 1));
 			case "look":
 				return Look();
 			case "quit":
 				return null;
 			default:
-				return "refused: unknown command " + w[0];
+				return "refused: unknown command " + words[0];
 		}
 	}
 
