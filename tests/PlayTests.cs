@@ -34,8 +34,8 @@ public class PlayTests
 	/// <summary>The globber's place as `look` prints it ("swarm SINGLE at x z").</summary>
 	static Vector3 Seen(string look)
 	{
-		string[] w = look.Split('\n').First(l => l.StartsWith("swarm SINGLE at ")).Split(' ');
-		return new Vector3(float.Parse(w[3], CultureInfo.InvariantCulture), 0, float.Parse(w[4], CultureInfo.InvariantCulture));
+		string[] words = look.Split('\n').First(l => l.StartsWith("swarm SINGLE at ")).Split(' ');
+		return new Vector3(float.Parse(words[3], CultureInfo.InvariantCulture), 0, float.Parse(words[4], CultureInfo.InvariantCulture));
 	}
 
 	static float Flat(Vector3 a, Vector3 b)
