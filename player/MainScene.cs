@@ -8,10 +8,10 @@ using SmoothMoves;
 public static class MainScene
 {
 	// Layers the scripts test by number (ObjectManager's LAYER_* constants, InputManager's tap mask).
-	public const int LayerSwarm = 9;
-	public const int LayerSwarmArea = 10;
-	public const int LayerEnemy = 11;
-	public const int LayerPellet = 12;
+	public const int LayerSwarm = ObjectManager.LAYER_SWARM;
+	public const int LayerSwarmArea = ObjectManager.LAYER_SWARMAREA;
+	public const int LayerEnemy = ObjectManager.LAYER_ENEMY;
+	public const int LayerPellet = ObjectManager.LAYER_PELLET;
 	public const int LayerBonus = 13;
 	public const int LayerFloor = 14;
 	public const int LayerDoor = 15;
