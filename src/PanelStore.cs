@@ -120,7 +120,6 @@ public class PanelStore : MonoBehaviour
 
 	public void InitializeIAP()
 	{
-		IAP.Data data = null;
 		string[] skus = IAP.expectedSKUs;
 		// SKU i goes to store item i. Whichever array is shorter bounds the loop, and items past
 		// it stay uninitialized.
