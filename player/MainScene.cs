@@ -7,11 +7,7 @@ using SmoothMoves;
 
 public static class MainScene
 {
-	// Layers the scripts test by number (ObjectManager's LAYER_* constants, InputManager's tap mask).
-	public const int LayerSwarm = ObjectManager.LAYER_SWARM;
-	public const int LayerSwarmArea = ObjectManager.LAYER_SWARMAREA;
-	public const int LayerEnemy = ObjectManager.LAYER_ENEMY;
-	public const int LayerPellet = ObjectManager.LAYER_PELLET;
+	// Layers beyond ObjectManager's LAYER_* constants: bonuses, and the floor and doors of InputManager's tap mask.
 	public const int LayerBonus = 13;
 	public const int LayerFloor = 14;
 	public const int LayerDoor = 15;
@@ -125,20 +121,20 @@ public static class MainScene
 		swarm.trailMaterial = new Material("Trail");
 
 		// Globber: body on the swarm layer, a wider detection area (layer 10) as a child.
-		GameObject body = Make("SwarmBase", null, Vector3.zero, LayerSwarm);
+		GameObject body = Make("SwarmBase", null, Vector3.zero, ObjectManager.LAYER_SWARM);
 		SwarmBase swarmBase = Add<SwarmBase>(body);
 		Add<Seeker>(body);
 		Sphere(body, 1.5f);
-		Sphere(Make("Area", body.transform, Vector3.zero, LayerSwarmArea), 10f);
+		Sphere(Make("Area", body.transform, Vector3.zero, ObjectManager.LAYER_SWARMAREA), 10f);
 		swarmBase.animBase = Bones("Anim", body.transform, Vector3.zero);
 		swarm.SwarmBaseObj = Asset(body);
 
 		// Helper: its own body and area colliders, which it switches itself.
-		GameObject helper = Make("Swarmling", null, Vector3.zero, LayerSwarm);
+		GameObject helper = Make("Swarmling", null, Vector3.zero, ObjectManager.LAYER_SWARM);
 		Swarmling swarmling = Add<Swarmling>(helper);
 		Add<Seeker>(helper);
 		swarmling.colliderMain = Sphere(helper, 1f);
-		swarmling.colliderArea = Sphere(Make("Area", helper.transform, Vector3.zero, LayerSwarmArea), 6f);
+		swarmling.colliderArea = Sphere(Make("Area", helper.transform, Vector3.zero, ObjectManager.LAYER_SWARMAREA), 6f);
 		swarmling.animBase = Bones("Anim", helper.transform, Vector3.zero);
 		swarm.SwarmlingObj = Asset(helper);
 	}
@@ -149,13 +145,13 @@ public static class MainScene
 		ObjectManager objects = Add<ObjectManager>(Make("ObjectManager", null, Vector3.zero));
 		objects.PlayerStartPos = new Vector3(0, ObjectManager.HEIGHT_SWARM, -25);
 
-		GameObject pellet = Make("Pellet", null, Vector3.zero, LayerPellet);
+		GameObject pellet = Make("Pellet", null, Vector3.zero, ObjectManager.LAYER_PELLET);
 		Add<Pellet>(pellet).animBase = Bones("Anim", pellet.transform, Vector3.zero);
 		Add<Seeker>(pellet);
 		Sphere(pellet, 1f);
 		objects.PelletObj = Asset(pellet);
 
-		GameObject enemy = Make("Enemy", null, Vector3.zero, LayerEnemy);
+		GameObject enemy = Make("Enemy", null, Vector3.zero, ObjectManager.LAYER_ENEMY);
 		Enemy enemyScript = Add<Enemy>(enemy);
 		Add<Seeker>(enemy);
 		Sphere(enemy, 2f);
@@ -163,7 +159,7 @@ public static class MainScene
 		enemyScript.chaseVFX = Vfx("ChaseVFX", enemy.transform);
 		objects.EnemyObj = Asset(enemy);
 
-		GameObject chaser = Make("EnemyChaser", null, Vector3.zero, LayerEnemy);
+		GameObject chaser = Make("EnemyChaser", null, Vector3.zero, ObjectManager.LAYER_ENEMY);
 		EnemyChaser chaserScript = Add<EnemyChaser>(chaser);
 		Add<Seeker>(chaser);
 		Sphere(chaser, 2.5f);
